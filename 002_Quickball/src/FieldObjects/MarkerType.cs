@@ -1,0 +1,20 @@
+using KiloWatt.Math;
+using KiloWatt.Rendering.Util;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using PlatformUtil;
+
+
+namespace Quickball.FieldObjects {
+    /// <summary>
+    /// Drawing style of a field marker.
+    /// </summary>
+    public enum MarkerType { 
+        ARROWS,
+        CIRCLE,
+        GOAL_CREASE,
+        TEXTURE
+    }
+}

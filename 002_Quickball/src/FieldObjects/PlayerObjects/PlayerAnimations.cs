@@ -1,0 +1,12 @@
+using KiloWatt.Math;
+
+using Microsoft.Xna.Framework;
+
+
+using PlatformUtil;
+
+
+namespace Quickball.FieldObjects.PlayerObjects {
+    public delegate void DoAnimAction( StateController obj );
+
+}

@@ -1,0 +1,12 @@
+namespace Quickball.LeagueObjects
+{
+    /// <summary>
+    /// Standing of one team against another.
+    /// </summary>
+    public enum CompareResult
+    {
+        AHEAD,
+        BEHIND,
+        TIED
+    }
+}
