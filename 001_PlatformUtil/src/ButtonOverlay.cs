@@ -31,7 +31,7 @@ namespace PlatformUtil
         public const int SECOND_LEVEL_X_OFFSET = 32; // for Y/B
         public const int TEXT_SPACING = 8;
         public const int TEXT_SHADOW_OFFSET = 2;
-        public readonly Color TEXT_SHADOW_COLOR = new Color(32, 32, 32);
+        public static readonly Color TEXT_SHADOW_COLOR = new Color(32, 32, 32);
         private const int   CENTER_X_OFFSET = 150;
         private const int   CENTER_Y_OFFSET = 60;
 

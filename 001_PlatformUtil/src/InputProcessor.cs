@@ -18,6 +18,7 @@ namespace PlatformUtil
         /// </summary>
         public const float DEADZONE_DEFAULT = 0.5f;
         public const float DEADZONE_MAX = 0.7f;
+        public const int NUM_CONTROLLERS = 4;
 
         private float _stickDeadzone;
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PlatformUtil;
 using PlatformUtil.GUI;
 using PlatformUtil.Menu.Manager;
-using PlatformUtil.Menu.HUD;
 using PlatformUtil.PopupMessage;
 
 namespace PlatformUtil

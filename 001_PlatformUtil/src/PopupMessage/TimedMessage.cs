@@ -162,6 +162,18 @@ namespace PlatformUtil.PopupMessage
             _manager.RemoveMessageList.Add( this );
         }
 
+        /// <summary>
+        /// Raised when the message is disposed, once the manager has taken it off its list.
+        /// </summary>
+        public event System.EventHandler<System.EventArgs> Disposed;
+
+        protected override void Dispose( bool disposing )
+        {
+            base.Dispose( disposing );
+            if( disposing && Disposed != null )
+                Disposed( this, System.EventArgs.Empty );
+        }
+
         public override void Draw( GameTime gameTime )
         {
             setDrawAlpha();

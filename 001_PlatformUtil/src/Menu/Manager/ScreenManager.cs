@@ -317,7 +317,7 @@ namespace PlatformUtil.Menu.Manager {
 			_spriteBatch.Begin();
 			_spriteBatch.Draw(_blankTexture,
 			                  new Rectangle(0, 0, viewPort.Width, viewPort.Height),
-			                  new Color(0, 0, 0, (byte)(alpha)));
+			                  new Color(0, 0, 0, alpha));
 			_spriteBatch.End();
 		}
 		public void setSoundNames(string moveSound, string selectSound, string cancelSound, string settingSound) {

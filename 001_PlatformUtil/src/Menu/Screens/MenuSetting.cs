@@ -29,7 +29,7 @@ namespace PlatformUtil.Menu.Screens {
       }
     }
 
-    public MenuSetting(string text, GameSetting setting, float increment, bool repeat) : base( text)  {
+    public MenuSetting(string text, GameSetting setting, float increment, bool repeat = false) : base( text)  {
       _setting    = setting;
       _increment  = increment;
       _repeat     = repeat;

@@ -13,7 +13,7 @@ namespace PlatformUtil.Menu.Screens
     /// A popup message box screen, used to display "are you sure?"
     /// confirmation messages.
     /// </summary>
-    public class MessageBoxScreen : GameScreen
+    public class MessageDialog : GameScreen
     {
         string message;
         Texture2D gradientTexture;
@@ -36,7 +36,7 @@ namespace PlatformUtil.Menu.Screens
         /// Constructor automatically includes the standard "A=ok, B=cancel"
         /// usage text prompt.
         /// </summary>
-        public MessageBoxScreen(string message)
+        public MessageDialog(string message)
             : this(message, true)
         { }
 
@@ -45,7 +45,7 @@ namespace PlatformUtil.Menu.Screens
         /// Constructor lets the caller specify whether to include the standard
         /// "A=ok, B=cancel" usage text prompt.
         /// </summary>
-        public MessageBoxScreen(string message, bool includeUsageText)
+        public MessageDialog(string message, bool includeUsageText)
         {
             if (includeUsageText)
             {
@@ -143,7 +143,7 @@ namespace PlatformUtil.Menu.Screens
                                                           (int)textSize.Y + vPad * 2);
 
             // Fade the popup alpha during transitions.
-            Color color = new Color(255, 255, 255, (byte)TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
             // The scale matrix applies to both the background and the text, so the box and message
             // scale together.
