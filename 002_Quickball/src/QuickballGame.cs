@@ -17,12 +17,9 @@ using BEPUphysics;
 using BEPUphysics.Entities;
 using BEPUphysics.SimulationSettings;
 
-using Quickball.ParticleEffects;
 
 using Quickball.CameraObjects;
 using Quickball.GameObjects;
-using Quickball.GameObjects.Physical;
-using Quickball.GameObjects.Physical.Common;
 
 using Quickball.LeagueObjects;
 
@@ -241,7 +238,6 @@ namespace Quickball
             this._screenManager.SoundBank = this._soundBank;
             this._screenManager.setSoundNames("LOW_BEEP_3", "TWO_TONES_6", "TWO_TONES_5", "LOW_BEEP_2");
             _screenManager.VolumeSetting = _settingsLibrary.getSetting(GameResources.GS_SoundEffectsVolume);
-            createGameSettings();
 
             base.Initialize();
 
@@ -435,7 +431,7 @@ namespace Quickball
             {
                 // Player info and the scoreboard are hidden while the instruction screen is
                 // showing. Other graphics and popups are still drawn.
-                if (this._gameInstance.State != GameState.INSTRUCTIONS)
+                if (this._gameInstance.State != GameState.INTRO)
                 {
                     this._gameInstance.drawPlayerInfo();
                     this._gameInstance.drawScoreboard();
@@ -571,67 +567,67 @@ namespace Quickball
             string[] gSStatTypeNames = { "Points", "Goals", "Assists", "TDs", "TD Passes", "Threes", "Hits", "Shots" };
 
             this._settingsLibrary = new SettingsLibrary();
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_AISkill, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_AISkill, SettingType.GAME);
             _gameSetting.IntValueNames = gSCPUNames;
             _gameSetting.setIntValue(1);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_LeagueAISkill, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_LeagueAISkill, SettingType.GAME);
             _gameSetting.IntValueNames = gSCPUNames;
             _gameSetting.setIntValue(1);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_LeaguePlayers, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_LeaguePlayers, SettingType.GAME);
             // The number of league players is limited to the range 1 to 24.
             _gameSetting.setIntMin(1);
             _gameSetting.setIntMax(24);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_PeriodLength, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_PeriodLength, SettingType.GAME);
             _gameSetting.IntValueNames = gSLengthNames;
             _gameSetting.setIntValue(1);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_StatType, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_StatType, SettingType.GAME);
             _gameSetting.IntValueNames = gSStatTypeNames;
             _gameSetting.setIntValue(0);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_CameraStyle, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_CameraStyle, SettingType.GAME);
             _gameSetting.IntValueNames = gSStatNames;
             _gameSetting.setIntValue(1);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_InGameStats, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_InGameStats, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_Subs, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_Subs, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockAAS, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockAAS, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockBAS, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockBAS, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockElite, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockElite, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockPirate, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockPirate, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockMWF, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockMWF, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockLegends, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_UnlockLegends, SettingType.GAME);
             _gameSetting.setBoolValue(false);
 
             // The volumes are floats clamped to the range 0 to 1.
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_SoundEffectsVolume, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_SoundEffectsVolume, SettingType.GAME);
             _gameSetting.setFloatMin(0);
             _gameSetting.setFloatMax(1);
             _gameSetting.setFloatValue(QuickballGame.DEFAULT_SOUND_EFFECTS_VOLUME);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_CrowdVolume, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_CrowdVolume, SettingType.GAME);
             _gameSetting.setFloatMin(0);
             _gameSetting.setFloatMax(1);
             _gameSetting.setFloatValue(QuickballGame.DEFAULT_CROWD_VOLUME);
 
-            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_MusicVolume, SettingType.INT_SETTING);
+            _gameSetting = this._settingsLibrary.addSetting(GameResources.GS_MusicVolume, SettingType.GAME);
             _gameSetting.setFloatMin(0);
             _gameSetting.setFloatMax(1);
             _gameSetting.setFloatValue(QuickballGame.DEFAULT_MUSIC_VOLUME);
@@ -748,7 +744,7 @@ namespace Quickball
             options.InGameStats = this._settingsLibrary.getBoolSetting(GameResources.GS_InGameStats);
             options.Substitutions = (!tutorial) && this._settingsLibrary.getBoolSetting(GameResources.GS_Subs);
             options.setPeriodLengthFromSetting(this._settingsLibrary.getIntSetting(GameResources.GS_PeriodLength));
-            options.AISkill = tutorial ? Quickball.AI.AgentSkill.Poor : 
+            options.AISkill = tutorial ? Quickball.AI.AgentSkill.POOR : 
                 (Quickball.AI.AgentSkill)this._settingsLibrary.getIntSetting(GameResources.GS_AISkill);
 
             this._gameInstance = new GameInstance(this, visitingTeam, homeTeam, options, li, state);
@@ -833,7 +829,7 @@ namespace Quickball
             // Unlocking needs AI at Medium or above and a period length of 5. Settings already
             // unlocked are skipped, so each message appears once.
             if ((setting != null) && (!setting.getBoolValue()) && 
-                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.Medium) && 
+                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.AVERAGE) && 
                 (this._gameInstance.Options.PeriodLength == 5) && (human > -1))
             {
                 // The margin is human score minus opponent score. For example, 30 - 10 = 20 is
@@ -849,7 +845,7 @@ namespace Quickball
             //Check BAS
             setting = this._settingsLibrary.getSetting(GameResources.GS_UnlockBAS);
             if ((setting != null) && (!setting.getBoolValue()) && 
-                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.Medium) && 
+                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.AVERAGE) && 
                 (this._gameInstance.Options.PeriodLength == 5) && (human > -1))
             {
                 // The opponent must finish on 12 points or fewer.

@@ -126,7 +126,7 @@ namespace Quickball.AI
                 System.Math.Abs(ballCarrier.Position.Z) - System.Math.Abs(_player.Position.Z) > 0)
             {
                 // look at the defender to guard
-                Player defender = game.getPlayer(1 - _player.Team, PlayerPosition.DEFENSE);
+                Player defender = game.getPlayer(1 - _player.Team, GameInstance.POS_SWEEPER);
                 Vector3 guardingPos = getGuardingPosition(defender);
                 if (!_conservativeDefense)
                 {
@@ -270,7 +270,7 @@ namespace Quickball.AI
                 FreeBallJudgement judgement = getFreeBallJudgement();
                 switch (judgement)
                 {
-                    case FreeBallJudgement.BALLCARRIER:
+                    case FreeBallJudgement.GET_BALL:
                         // The chase target is clamped to ±274 in X and ±464 in Z, so the center
                         // never runs past those bounds.
                         _target = new Vector3(MathHelper.Clamp(_player.Ball.getActualBallPosition().X, -274, 274), 0,
@@ -280,7 +280,7 @@ namespace Quickball.AI
                     default:
                         {
                             GameInstance game = getGameInstance();
-                            Player oppGoalie = game.Players[1 - _player.Team, (int)PlayerPosition.GOALIE];
+                            Player oppGoalie = game.Players[1 - _player.Team, GameInstance.POS_GOALIE];
                             // opposing goalie shooting retreat does not apply if the other team is defensive 
                             if (oppGoalie.Source == PlayerSource.AI && oppGoalie.Agent.isShootingRetreatTime() && 
                                 game.Teams[_player.Team].Strategy != Strategy.DEFEND)

@@ -1,4 +1,3 @@
-using BEPUphysics.BroadPhaseEntries;
 using Microsoft.Xna.Framework;
 using Quickball.FieldObjects.PlayerObjects;
 using Quickball.GameObjects;

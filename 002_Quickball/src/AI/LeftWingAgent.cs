@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using KiloWatt.Math;
 
 using PlatformUtil;
 
@@ -304,7 +303,7 @@ namespace Quickball.AI {
             else if( !_player.PassedTo && !_player.RunEndzone ) {
                 FreeBallJudgement judgement = getFreeBallJudgement();
 
-                if( judgement == FreeBallJudgement.CHASE ) {
+                if( judgement == FreeBallJudgement.GET_BALL ) {
                     // Chase targets are clamped to 274 in X and 464 in Z so the wing does not run
                     // into the walls.
                     _target = new Vector3( MathHelper.Clamp( _player.Ball.getActualBallPosition().X, -274.0f, 274.0f ), 0.0f, MathHelper.Clamp( _player.Ball.getActualBallPosition().Z, -464.0f, 464.0f ) );

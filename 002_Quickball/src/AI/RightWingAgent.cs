@@ -1,6 +1,5 @@
 using System;
 using PlatformUtil;
-using KiloWatt.Base;
 using Microsoft.Xna.Framework;
 using Quickball.FieldObjects.PlayerObjects;
 using Quickball.GameObjects;
@@ -145,7 +144,7 @@ namespace Quickball.AI {
             }
             else if (!_player.PassedTo && !_player.RunEndzone) {
                 FreeBallJudgement judgment = getFreeBallJudgement();
-                if (judgment == FreeBallJudgement.MINE) {
+                if (judgment == FreeBallJudgement.GET_BALL) {
                     // The chase point is clamped to X in [-274, 274] and Z in [-464, 464], so a
                     // ball near the boundary never pulls the runner off the field.
                     _target =

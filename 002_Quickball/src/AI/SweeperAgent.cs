@@ -21,6 +21,8 @@ namespace Quickball.AI
         private const float SW_TRAIL_BALL_DIST = 40f;
         private const float SW_TRAIL_BALL_DEF_DIST_NORMAL = 200f;
         private const float SW_TRAIL_BALL_DEF_DIST_ATTACK = 150f;
+        private const float PALYER_SPEED_BOOST_THRESHOLD_FREEBALL = 8f;
+        private const float PALYER_SPEED_BOOST_THRESHOLD_HASBALL = 20f;
 
         public SweeperAgent(Player player, AgentSkill skill, bool isHumanTeammate)
             : base(player, skill, isHumanTeammate)
@@ -151,8 +153,8 @@ namespace Quickball.AI
             Player playerInEndZone = getGameInstance().getPlayerInEndzone(1 - _player.Team);
             bool pEndZoneTarget = false;
             // When a touchdown pass is in the air toward an opponent in the end zone, skill above
-            // DOOFY marks that receiver instead of chasing the ball.
-            if (playerInEndZone != null && _skill > AgentSkill.DOOFY && getGameInstance().isTDPassInAir(1 - _player.Team))
+            // POOR marks that receiver instead of chasing the ball.
+            if (playerInEndZone != null && _skill > AgentSkill.POOR && getGameInstance().isTDPassInAir(1 - _player.Team))
             {
                 _targetPlayer = playerInEndZone;
                 pEndZoneTarget = true;
@@ -161,7 +163,7 @@ namespace Quickball.AI
             {
                 FreeBallJudgement judgment = getFreeBallJudgement();
 
-                if (judgment == FreeBallJudgement.FLOOR)
+                if (judgment == FreeBallJudgement.GET_BALL)
                 {
                     // The chase point is kept inside ±274 on X and ±464 on Z.
                     _target = new Vector3(MathHelper.Clamp(_player.Ball.getActualBallPosition().X, -274f, 274f),

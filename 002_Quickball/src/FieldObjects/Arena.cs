@@ -218,7 +218,7 @@ namespace Quickball.FieldObjects
                     // Throw a little more chance into switching crowd positions
                     // depending how much the home team has momentum
                     shiftChance *= (float)Math.Pow(_game.GameInstance.Teams[
-                        (int)TeamIndex.HOME].Momentum, 2);
+                        GameInstance.HOME_TEAM].Momentum, 2);
                     // Momentum is squared, so with momentum 2 the chance per update is 0.025 * 4 =
                     // 0.1, and with momentum 0 the crowd never shifts. A negative momentum still
                     // gives a positive chance after squaring.

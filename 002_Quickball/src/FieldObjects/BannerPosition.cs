@@ -1,4 +1,3 @@
-using KiloWatt.Math;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using BEPUphysics.Entities;
 using Microsoft.Xna.Framework.Content;
 using Quickball.FieldObjects.PlayerObjects;
-using KWEngine;
 using Quickball.CameraObjects;
-using Quickball.MyGameObjects;
 
 namespace Quickball.FieldObjects
 {

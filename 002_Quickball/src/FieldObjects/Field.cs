@@ -8,7 +8,6 @@ using PlatformUtil;
 using Quickball;
 using Quickball.CameraObjects;
 using Quickball.FieldObjects;
-using KiloWatt.Base;
 namespace Quickball.FieldObjects
 {
 	public  class Field : SceneObjectBase

@@ -1,5 +1,3 @@
-using KiloWatt.Math;
-using KiloWatt.Rendering.Util;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

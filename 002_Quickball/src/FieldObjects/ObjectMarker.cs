@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using KiloWatt;
-using BEPUphysics.Collidables;
 using BEPUphysics;
-using BEPUphysics.Collidables.MobileCollidables;
-using Quickball.Geometry;
 
 namespace Quickball.FieldObjects
 {

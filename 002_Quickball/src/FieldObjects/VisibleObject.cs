@@ -6,12 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using BEPUphysics.Entities;
-using BEPUphysics.Entities.Prefabs;
 using BEPUphysics;
-using BEPUphysics.Materials;
-using BEPUphysics.Settings;
-using BEPUphysics.CollisionShapes.ConvexShapes;
-using BEPUphysics.MathExtensions;
 #endregion
 
 namespace Quickball.FieldObjects

@@ -11,8 +11,6 @@ using Quickball.CameraObjects;
 using Quickball.AI;
 using BEPUphysics;
 using Quickball.LeagueObjects;
-using BEPUphysics.CollisionRuleManagement;
-using PlatformUtil.InputState;
 using PlatformUtil;
 using PlatformUtil.Settings;
 using Quickball.Menus;
@@ -1831,7 +1829,7 @@ namespace Quickball.GameObjects
                 Math.Abs(_ball.getActualBallPosition().X) <= SIDELINE - 2.2f &&
                 _state == GameState.STOPPAGE &&
                 _inBoundsPassMade &&
-                _ball.State == BallState.RESTING)
+                _ball.State == BallState.IN_POSSESSION)
             {
                 restartClock();
             }

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
-using KiloWatt.Base.Collections;
 using PlatformUtil;
 using PlatformUtil.PopupMessage;
 using KiloWatt.Base.Graphics;

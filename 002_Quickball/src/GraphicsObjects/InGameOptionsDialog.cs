@@ -2,13 +2,11 @@ using Quickball;
 using PlatformUtil;
 using PlatformUtil.PopupMessage;
 using PlatformUtil.Settings;
-using KiloWatt.BepuExt;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PlatformUtil.Menu.Screens;
-using PlatformUtil.Camera;
 
 using Quickball.GameObjects;
 using Quickball.FieldObjects;

@@ -6,10 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 using PlatformUtil.PopupMessage;
 using KiloWatt.Base.Graphics;
 using KiloWatt.Base.Animation;
-using KiloWatt.Base.Utilities;
 using PlatformUtil;
 using Quickball.FieldObjects.PlayerObjects;
-using Quickball.Graphics;
 using Quickball.GraphicsObjects;
 using Quickball.FieldObjects;
 

@@ -94,7 +94,7 @@ namespace Quickball.GraphicsObjects
             // place, and at ratio 1 it sits fully in place.
             float ratio = _currentAlpha / _maxAlpha;
 
-            if ( _type == MessageBarType.CENTER )
+            if ( _type == MessageBarType.FULL )
             {
                 int maxY = (int)QuickballGame.DEFAULT_SCREEN_SIZE.Y;
                 // The bar rises from the bottom edge of the design screen toward _yPosition. For

@@ -79,7 +79,7 @@ namespace Quickball.GraphicsObjects
         _spriteBatch.Draw( _quickballGame.AppSprites.ButtonA, textDrawPos, Color.White );
         // Button icons and command labels must follow the same branch order, or icons and labels
         // drift onto different rows.
-        if ( _quickballGame.GameInstance.TutorialState == GameInstance.TutorialStates.InGame )
+        if ( _quickballGame.GameInstance.TutorialState == TutorialState.NONE )
         {
           textDrawPos.Y += BUTTON_TEXT_HEIGHT;
           _spriteBatch.Draw( _quickballGame.AppSprites.ButtonB, textDrawPos, Color.White );
@@ -111,7 +111,7 @@ namespace Quickball.GraphicsObjects
         
         // This condition and the subbing check below must match the icon branches exactly to keep
         // each label beside its button.
-        if ( _quickballGame.GameInstance.TutorialState == GameInstance.TutorialStates.InGame )
+        if ( _quickballGame.GameInstance.TutorialState == TutorialState.NONE )
         {
           textDrawPos.Y += BUTTON_TEXT_HEIGHT;
           _spriteBatch.DrawString( _quickballGame.MenuFontSmall, "Options/Quit game", textDrawPos + SHADOW_OFFSET, Color.Black );

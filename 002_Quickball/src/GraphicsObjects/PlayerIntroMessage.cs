@@ -3,12 +3,11 @@ using Microsoft.Xna.Framework.Graphics;
 using PlatformUtil.PopupMessage;
 using KiloWatt.Base.Graphics;
 using KiloWatt.Base.Animation;
-using KiloWatt.Base.Utilities;
 using PlatformUtil;
 using Quickball.FieldObjects.PlayerObjects;
-using Quickball.Graphics;
 using Quickball.GraphicsObjects;
 using Quickball.FieldObjects;
+using Quickball.GameObjects;
 
 namespace Quickball.GraphicsObjects
 {
@@ -38,7 +37,7 @@ namespace Quickball.GraphicsObjects
 			base.Draw(gameTime);
 			// The bar is cancelled as soon as play leaves normal state, but it still finishes
 			// drawing this frame.
-			if (_gi.State != GameState.PLAYING_NORMAL)
+			if (_gi.State != GameState.INTRO)
 				cancelMessage();
 
 			Color primary = _gi.Teams[_team].PrimaryColor;

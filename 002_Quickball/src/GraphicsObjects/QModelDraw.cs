@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using KiloWatt.Base.Animation;
-using KiloWatt.Base.Utilities;
 using KiloWatt.Base.Graphics;
 using Quickball.FieldObjects.PlayerObjects;
 

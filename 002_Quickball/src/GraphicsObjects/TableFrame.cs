@@ -219,7 +219,7 @@ namespace Quickball.GraphicsObjects {
             _renderers[column] = renderer;
         }
 		
-		public void addData( object[] data )
+		public void addData( params object[] data )
 		{
 			addData( data, DEFAULT_TEXT_COLOR );
 		}
@@ -236,7 +236,7 @@ namespace Quickball.GraphicsObjects {
             recalcDimensions();
 		}
 		
-		public void setData( int row, object[] data )
+		public void setData( int row, params object[] data )
 		{
 			setData( row, data, DEFAULT_TEXT_COLOR );
 		}

@@ -2,10 +2,8 @@ using System.Xml.Serialization;
 
 using PlatformUtil;
 using Quickball.AI;
-using Quickball.FieldObjects.AudioObjects;
 using Quickball.FieldObjects.PlayerObjects;
 using Quickball.GameObjects;
-using Quickball.MenuObjects;
 using Quickball.Menus;
 using Quickball.GraphicsObjects;
 

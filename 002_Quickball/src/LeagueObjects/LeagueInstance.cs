@@ -317,15 +317,15 @@ namespace Quickball.LeagueObjects
     public void checkUnlocks()
     {
       // Only player 1 unlocks, only vs CPU, only for challenging+ levels
-      if (_numPlayers == 1 && _aiSkill >= Quickball.AI.AgentSkill.CHALLENGING)
+      if (_numPlayers == 1 && _aiSkill >= Quickball.AI.AgentSkill.AVERAGE)
       { 
         TeamNames team = (TeamNames)getHighestScoringTeam();
         if (getUserForTeam(team) != null)
-          _notifications[(int)UnlockableItemID.HITMAN] = UnlockableNotification.UNLOCKED;
+          _notifications[(int)UnlockableTeams.MWF] = UnlockableNotification.UNLOCKED;
         
         team = (TeamNames)getBestDefensiveTeam();
         if (getUserForTeam(team) != null)
-          _notifications[(int)UnlockableItemID.COLORS_FOR_SHEEN] = UnlockableNotification.UNLOCKED;
+          _notifications[(int)UnlockableTeams.PIRATE] = UnlockableNotification.UNLOCKED;
       }
     }
 

@@ -6,15 +6,12 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using PlatformUtil.LeagueStats;
 using PlatformUtil.Menu.Screens;
 using Quickball.FieldObjects.PlayerObjects;
 using Quickball.GameObjects;
 using Quickball.GraphicsObjects;
-using Quickball.GraphicsObjects.Controllers;
 using Quickball.LeagueObjects;
 using PlatformUtil;
-using PlatformUtil.Menu.Input;
 
 namespace Quickball.Menus
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PlatformUtil;
-using PlatformUtil.EventArg;
 using PlatformUtil.Menu.Manager;
 using PlatformUtil.Menu.Screens;
 using PlatformUtil.PopupMessage;

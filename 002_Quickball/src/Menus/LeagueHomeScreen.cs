@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using KiloWattGame;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -554,7 +553,7 @@ namespace Quickball.Menus
         private void checkNotifications()
         {
             // Pirates notification
-            if (_leagueInstance.Notifications[(Int32)AwardType.PointsAgainst] == UnlockableNotification.UNLOCKED)
+            if (_leagueInstance.Notifications[(Int32)UnlockableTeams.PIRATE] == UnlockableNotification.UNLOCKED)
             {
                 // Player has just completed a season, team not yet unlocked
                 if (!QuickballGame.getInstance().Settings.getBoolSetting(GameResources.GS_UnlockPirate))
@@ -563,11 +562,11 @@ namespace Quickball.Menus
                     ScreenManager.AddScreen(new MessageDialog("For finishing with the fewest points against, you've unlocked the Pirates Team."));
                 }
 
-                _leagueInstance.Notifications[(Int32)AwardType.PointsAgainst] = UnlockableNotification.NOTIFIED;
+                _leagueInstance.Notifications[(Int32)UnlockableTeams.PIRATE] = UnlockableNotification.NOTIFIED;
             }
 
             // MWF notification
-            if (_leagueInstance.Notifications[(Int32)AwardType.PointsFor] == UnlockableNotification.UNLOCKED)
+            if (_leagueInstance.Notifications[(Int32)UnlockableTeams.MWF] == UnlockableNotification.UNLOCKED)
             {
                 // Player has just completed a season, team not yet unlocked
                 if (!QuickballGame.getInstance().Settings.getBoolSetting(GameResources.GS_UnlockMWF))
@@ -576,7 +575,7 @@ namespace Quickball.Menus
                     ScreenManager.AddScreen(new MessageDialog("For finishing with the most points scored, you've unlocked the MWF Team."));
                 }
 
-                _leagueInstance.Notifications[(Int32)AwardType.PointsFor] = UnlockableNotification.NOTIFIED;
+                _leagueInstance.Notifications[(Int32)UnlockableTeams.MWF] = UnlockableNotification.NOTIFIED;
             }
         }
 

@@ -68,7 +68,7 @@ namespace Quickball.Menus
             // The selection button labels are reset on every input pass, in case a child screen
             // changed them.
             QuickballGame.getInstance().ScreenManager.ButtonOverlay.
-                setMessages(StandardMessages.Selection);
+                setMessages(StandardMessages.SELECT_BACK);
                                
             if (input.isNewButtonDown(Buttons.B))
             {

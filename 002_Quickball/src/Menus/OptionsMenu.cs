@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using PlatformUtil;
-using PlatformUtil.EventArg;
 using PlatformUtil.GUI;
 using PlatformUtil.Menu.Manager;
 using PlatformUtil.Menu.Screens;

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using PlatformUtil;
 using PlatformUtil.Menu.Screens;
 using Quickball.GraphicsObjects;
+using Quickball.GameObjects;
 using Quickball.LeagueObjects;
 
 namespace Quickball.Menus

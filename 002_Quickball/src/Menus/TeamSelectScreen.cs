@@ -489,7 +489,7 @@ namespace Quickball.Menus
         {
             ScreenManager.playAmbientSound(ScreenManager.MenuSoundCancel);
             OnCancel();
-            ScreenManager.ButtonOverlay.setMessages(StandardMessages.QUICKBALL_CANCEL);
+            ScreenManager.ButtonOverlay.setMessages(StandardMessages.SELECT_BACK);
         }
 
         public override void Draw(GameTime gameTime)

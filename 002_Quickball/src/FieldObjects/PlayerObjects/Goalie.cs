@@ -13,7 +13,7 @@ namespace Quickball.FieldObjects.PlayerObjects
     public class Goalie: Player
     {
         public Goalie(QuickballGame game, ModelDraw model, DrawDetails drawDetails, int team, PlayerInfo info) :
-            base(game, drawDetails, team, (int)PlayerPositionEnum.GOALIE, info)
+            base(game, drawDetails, team, GameInstance.POS_GOALIE, info)
         {
             _random = new Random();
             _defendTD = false;
@@ -55,7 +55,7 @@ namespace Quickball.FieldObjects.PlayerObjects
             {
                 return GoalieState.DEFEND_TD;
             }
-            else if(_ball.State == BallState.LOOSE && _game.GameInstance.State == GameState.IN_GAME)
+            else if(_ball.State == BallState.FREE && _game.GameInstance.State == GameState.IN_GAME)
             {
                 float distToBall = Vector3.Distance(_ball.getActualBallPosition(), _pos);
                 float ballSpeed = _ball.Sphere.LinearVelocity.Length();
@@ -143,7 +143,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                     }
                     break;
                 case GoalieState.RETRIEVE_BALL_AFTER_SCORE:
-                    if(_game.GameInstance.TutorialState == TutorialState.OFF)
+                    if(_game.GameInstance.TutorialState == TutorialState.NONE)
                     {
                         getBallAlways();
                     }
@@ -218,7 +218,7 @@ namespace Quickball.FieldObjects.PlayerObjects
         {
             // The tutorial and the celebration hand input to the plain player code instead of the
             // goalie AI.
-            if(_game.GameInstance.State != GameState.TUTORIAL && !_isCelebrating)
+            if(_game.GameInstance.State != GameState.INTRO && !_isCelebrating)
             {
                 doGoalieAction(gameTime);
             }
@@ -501,7 +501,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 float checkRange = _info.Attributes.getGoalieReactionTimeDistance();
                 // Searches ahead by the reaction-time distance so the dive starts before the ball
                 // arrives.
-                if(checkBall(checkRange) != CatchResult.NOT_REACHED)
+                if(checkBall(checkRange) != CatchResult.NOT_CLOSE)
                 {
                     SaveSection saveSection = getSaveSection();
                     if(saveSection == SaveSection.HIGH_LEFT)
@@ -650,7 +650,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 factor = _info.Attributes.SaveLow;
             }
             // Tutorial saves are cut to a fifth so the player can score.
-            if(_game.GameInstance.TutorialState != TutorialState.OFF)
+            if(_game.GameInstance.TutorialState != TutorialState.NONE)
             {
                 factor *= 0.2f;
             }
@@ -747,11 +747,11 @@ namespace Quickball.FieldObjects.PlayerObjects
             // Below hard difficulty a computer goalie's save score is scaled down slightly.
             if(!_game.GameInstance.isTeamHuman(_team))
             {
-                if(_agent.Skill < Difficulty.MED)
+                if(_agent.Skill < Quickball.AI.AgentSkill.AVERAGE)
                 {
                     saveM *= 0.992f;
                 }
-                else if(_agent.Skill < Difficulty.HARD)
+                else if(_agent.Skill < Quickball.AI.AgentSkill.GOOD)
                 {
                     saveM *= 0.996f;
                 }

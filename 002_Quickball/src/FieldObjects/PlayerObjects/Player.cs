@@ -939,7 +939,7 @@ namespace Quickball.FieldObjects.PlayerObjects
         {
             return _game.GameInstance.State != GameState.SURGE_LINEUP &&
                 _game.GameInstance.State != GameState.INTERMISSION &&
-                _game.GameInstance.State != GameState.WELCOME_MESSAGE &&
+                _game.GameInstance.State != GameState.INTRO &&
                 _game.GameInstance.State != GameState.END_GAME &&
                 (_game.GameInstance.State != GameState.SCORE || !_game.GameInstance.RestartReady);
         }
@@ -1436,7 +1436,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 }
 
                 // During the welcome message, each arrival advances the chase camera.
-                if (_game.GameInstance.State == GameState.WELCOME_MESSAGE)
+                if (_game.GameInstance.State == GameState.INTRO)
                 {
                     _game.GameInstance.incrementChaseCam();
                 }
@@ -1942,7 +1942,7 @@ namespace Quickball.FieldObjects.PlayerObjects
         private void movePlayer(Vector2 dir,
             GameTime gameTime)
         {
-            if (_game.GameInstance.State == GameState.WELCOME_MESSAGE)
+            if (_game.GameInstance.State == GameState.INTRO)
             {
                 // During the welcome message players are capped at jogging speed; while held they
                 // are capped at 0.75 of top speed.
@@ -2557,7 +2557,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                     _pos.Z = 380f;
                 }
             }
-            else if (_game.GameInstance.State != GameState.WELCOME_MESSAGE && _game.GameInstance.State != GameState.SURGE_LINEUP)
+            else if (_game.GameInstance.State != GameState.INTRO && _game.GameInstance.State != GameState.SURGE_LINEUP)
             {
                 if (_pos.X < -530f)
                 {

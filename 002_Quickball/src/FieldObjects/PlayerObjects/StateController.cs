@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Quickball.GameObjects;
 using KiloWatt.Base.Graphics;
 using KiloWatt.Base.Animation;
-using KiloWatt.Base.Audio;
 
 namespace Quickball.FieldObjects.PlayerObjects
 {

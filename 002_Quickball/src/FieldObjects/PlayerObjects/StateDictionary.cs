@@ -7,9 +7,7 @@ using PlatformUtil;
 using Quickball.FieldObjects;
 using Quickball.GameObjects;
 using Quickball.GraphicsObjects;
-using Quickball.FieldObjects.AudioObjects;
 using Quickball.FieldObjects.PlayerObjects;
-using Quickball.UserInputObjects;
 
 namespace Quickball.FieldObjects.PlayerObjects
 {
