@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using PlatformUtil.Menu.Manager;
+
+namespace Quickball.Tests
+{
+    /// <summary>
+    /// Runs the real QuickballGame from its start and plays a script on the game's own thread: the
+    /// script yields to let frames pass, and presses buttons on a virtual pad in between.
+    /// </summary>
+    public sealed class GameDriver : IDisposable
+    {
+        readonly TempHome _home = new TempHome();
+
+        public QuickballGame Game { get; private set; }
+        public VirtualPad Pad { get; private set; }
+
+        public void Dispose()
+        {
+            _home.Dispose();
+        }
+
+        public string Home { get { return _home.Path; } }
+
+        public GameScreen Top { get { return Game.ScreenManager.CurrentScreen; } }
+
+        /// <summary>Starts the game and runs it until the script ends; rethrows what the script throws.</summary>
+        public void Run(Func<GameDriver, IEnumerable<Wait>> script)
+        {
+            Exception failure = null;
+            using (Game = new QuickballGame())
+            {
+                Pad = new VirtualPad();
+                IEnumerator<Wait> steps = script(this).GetEnumerator();
+                Wait current = Wait.Frames(1);
+                Game.Components.Add(new ScriptRunner(Game, () =>
+                {
+                    try
+                    {
+                        if (!current.Done())
+                            return;
+                        if (steps.MoveNext())
+                            current = steps.Current;
+                        else
+                            Game.Exit();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                        Game.Exit();
+                    }
+                }));
+                Game.Run();
+            }
+            if (failure != null)
+                throw new Exception("The script failed: " + failure.Message, failure);
+        }
+
+        /// <summary>Holds the button for four frames, lets it go, and waits four more.</summary>
+        public Wait Press(Buttons button)
+        {
+            Pad.Set(button, true);
+            int frame = 0;
+            return Wait.When(() =>
+            {
+                frame++;
+                if (frame == 4)
+                    Pad.Set(button, false);
+                return frame >= 8;
+            });
+        }
+
+        sealed class ScriptRunner : GameComponent
+        {
+            readonly Action _step;
+
+            public ScriptRunner(Game game, Action step) : base(game)
+            {
+                _step = step;
+                UpdateOrder = int.MaxValue;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                _step();
+            }
+        }
+    }
+
+    /// <summary>What a script waits for before its next step.</summary>
+    public sealed class Wait
+    {
+        readonly Func<bool> _done;
+
+        Wait(Func<bool> done)
+        {
+            _done = done;
+        }
+
+        public bool Done()
+        {
+            return _done();
+        }
+
+        public static Wait When(Func<bool> done)
+        {
+            return new Wait(done);
+        }
+
+        public static Wait Frames(int count)
+        {
+            int left = count;
+            return new Wait(() => --left <= 0);
+        }
+
+        public static Wait Seconds(double seconds)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            return new Wait(() => DateTime.UtcNow >= end);
+        }
+
+        /// <summary>Waits until the condition holds; fails after the timeout.</summary>
+        public static Wait Until(Func<bool> condition, double timeoutSeconds, string what)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(timeoutSeconds);
+            return new Wait(() =>
+            {
+                if (condition())
+                    return true;
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("Timed out waiting for " + what);
+                return false;
+            });
+        }
+    }
+}
