@@ -18,17 +18,24 @@ namespace Quickball
             }
             else
             {
+                QuickballGame game = null;
                 try
                 {
-                    using (QuickballGame game = new QuickballGame())
-                        game.Run();
+                    game = new QuickballGame();
+                    game.Run();
                 }
                 catch (Exception e)
                 {
-                    // Any crash in the main game is shown by a separate error game, which is
-                    // started only after the failed game has been disposed.
+                    // Any crash in the main game is shown by a separate error game. It runs before
+                    // the failed game is disposed: disposing a game shuts SDL down and leaves its
+                    // GL context for the next game's loop to delete, which crashes there.
                     using (ExceptionGame g = new ExceptionGame(e))
                         g.Run();
+                }
+                finally
+                {
+                    if (game != null)
+                        game.Dispose();
                 }
             }
         }

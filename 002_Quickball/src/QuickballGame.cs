@@ -479,6 +479,8 @@ namespace Quickball
         public void initGameSettings()
         {
             this.doStorageOperation(this._settingsLibrary.loadSettings, true);
+            // The music may already be playing at the default volume: Update pushes the loaded one.
+            this._settingsUpdated = false;
         }
         /// <summary>
         /// A connected device runs the operation immediately. If no device has been chosen yet and

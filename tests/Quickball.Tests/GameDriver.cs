@@ -26,49 +26,63 @@ namespace Quickball.Tests
 
         public GameScreen Top { get { return Game.ScreenManager.CurrentScreen; } }
 
+        /// <summary>
+        /// MonoGame's desktop platform can't start a game in a process where another was disposed
+        /// (disposing shuts SDL down), so the games of earlier tests are kept, not disposed.
+        /// </summary>
+        static readonly List<QuickballGame> s_games = new List<QuickballGame>();
+        static VirtualPad s_pad;
+
         /// <summary>Starts the game and runs it until the script ends; rethrows what the script throws.</summary>
         public void Run(Func<GameDriver, IEnumerable<Wait>> script)
         {
             Exception failure = null;
-            using (Game = new QuickballGame())
+            Game = new QuickballGame();
+            s_games.Add(Game);
+            if (s_pad == null)
+                s_pad = new VirtualPad();
+            Pad = s_pad;
+            IEnumerator<Wait> steps = script(this).GetEnumerator();
+            Wait current = Wait.Frames(1);
+            Game.Components.Add(new ScriptRunner(Game, () =>
             {
-                Pad = new VirtualPad();
-                IEnumerator<Wait> steps = script(this).GetEnumerator();
-                Wait current = Wait.Frames(1);
-                Game.Components.Add(new ScriptRunner(Game, () =>
+                try
                 {
-                    try
-                    {
-                        if (!current.Done())
-                            return;
-                        if (steps.MoveNext())
-                            current = steps.Current;
-                        else
-                            Game.Exit();
-                    }
-                    catch (Exception e)
-                    {
-                        failure = e;
+                    if (!current.Done())
+                        return;
+                    if (steps.MoveNext())
+                        current = steps.Current;
+                    else
                         Game.Exit();
-                    }
-                }));
-                Game.Run();
-            }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    Game.Exit();
+                }
+            }));
+            Game.Run();
             if (failure != null)
                 throw new Exception("The script failed: " + failure.Message, failure);
         }
 
-        /// <summary>Holds the button for four frames, lets it go, and waits four more.</summary>
+        /// <summary>
+        /// Holds the button a tenth of a second, lets it go and waits as long again. By time, not
+        /// by frames: when the game runs behind, several updates share one read of the pad.
+        /// </summary>
         public Wait Press(Buttons button)
         {
             Pad.Set(button, true);
-            int frame = 0;
+            DateTime release = DateTime.UtcNow.AddSeconds(0.1);
+            bool released = false;
             return Wait.When(() =>
             {
-                frame++;
-                if (frame == 4)
+                if (!released && DateTime.UtcNow >= release)
+                {
                     Pad.Set(button, false);
-                return frame >= 8;
+                    released = true;
+                }
+                return released && DateTime.UtcNow >= release.AddSeconds(0.1);
             });
         }
 

@@ -1,5 +1,17 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using PlatformUtil.Menu.Manager;
+using PlatformUtil.Menu.Screens;
+using Quickball.AI;
+using Quickball.CameraObjects;
+using Quickball.GameObjects;
 using Quickball.Menus;
 using Xunit;
 
@@ -24,6 +36,324 @@ namespace Quickball.Tests
             yield return Wait.Seconds(1);
             yield return d.Press(Buttons.A);
             yield return Wait.Until(() => d.Top is MainMenu, 10, "the main menu");
+        }
+
+        [Fact]
+        public void ASkipsTheSplashOnlyWhileItHoldsAndStartLeavesTheStartScreen()
+        {
+            using (GameDriver d = new GameDriver())
+            {
+                d.Run(SplashScript);
+            }
+        }
+
+        static IEnumerable<Wait> SplashScript(GameDriver d)
+        {
+            // The first press falls in the 0.6 s fade-in and is ignored.
+            yield return d.Press(Buttons.A);
+            yield return Wait.Seconds(1.2);
+            Assert.True(d.Game.Components.OfType<SplashScreen>().Any(), "the splash ended before its time");
+            yield return d.Press(Buttons.A);
+            // Without the skip the splash holds until 6.2 s.
+            yield return Wait.Until(() => d.Top is QuickballStartScreen, 2, "the skipped splash to end");
+            yield return Wait.Seconds(0.5);
+            yield return d.Press(Buttons.Start);
+            yield return Wait.Until(() => d.Top is MainMenu, 5, "the main menu");
+        }
+
+        [Fact]
+        public void TheMainMenuWrapsToHelpAndOptionsWhoseControlsAndHowToPlayPagesOpen()
+        {
+            using (GameDriver d = new GameDriver())
+            {
+                d.Run(HelpScript);
+            }
+        }
+
+        static IEnumerable<Wait> HelpScript(GameDriver d)
+        {
+            foreach (Wait w in Script(d)) yield return w;
+            // Up from the first entry wraps to the last (Purchase), down from there back to the
+            // first; three more down is Help & Options.
+            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is ControllerLayoutScreen, 5, "the controller layout");
+            yield return Wait.Seconds(0.5);
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is InstructionsScreen, 5, "How To Play");
+            InstructionsScreen help = (InstructionsScreen)d.Top;
+            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "instructions.txt"));
+            Assert.Equal(text.Split('$').Length, Field<List<InstructionsPage>>(help, "_pages").Count);
+            // Left on the first page stays; each turn waits out the 0.3 s slide.
+            foreach (Buttons b in new[] { Buttons.DPadLeft, Buttons.DPadRight, Buttons.DPadRight, Buttons.DPadLeft })
+            {
+                yield return d.Press(b);
+                yield return Wait.Seconds(0.4);
+            }
+            Assert.Equal(1, Field<int>(help, "_currentPage"));
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu after How To Play");
+        }
+
+        [Fact]
+        public void GameDefaultsChangedInTheMenuAreUsedByTheNextGame()
+        {
+            using (GameDriver d = new GameDriver())
+            {
+                d.Run(DefaultsScript);
+            }
+        }
+
+        static IEnumerable<Wait> DefaultsScript(GameDriver d)
+        {
+            foreach (Wait w in Script(d)) yield return w;
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is GameDefaultsScreen, 5, "the game defaults");
+            // Difficulty Average -> Good, Period 5 -> 10, Substitutions on, Camera Perspective ->
+            // Overhead, In-game stats on.
+            foreach (Wait w in Presses(d, Buttons.A, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.A,
+                Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.B)) yield return w;
+            yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu again");
+            // Still on Help & Options: Quick Game is two up.
+            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Game.GameInstance != null, 30, "the quick game");
+            GameOptions options = d.Game.GameInstance.Options;
+            Assert.Equal(AgentSkill.GOOD, options.AISkill);
+            Assert.Equal(10, options.PeriodLength);
+            Assert.True(options.Substitutions);
+            Assert.True(options.InGameStats);
+            Assert.Equal(CameraStyle.OVERHEAD, d.Game.Camera.Style);
+        }
+
+        [Fact]
+        public void MusicVolumeAppliesAtOnceAndSurvivesAnExitAndRestart()
+        {
+            using (GameDriver first = new GameDriver())
+            {
+                first.Run(AudioAndExitScript);
+                using (GameDriver second = new GameDriver())
+                {
+                    // The second run uses the first one's HOME (disposing second restores it).
+                    Environment.SetEnvironmentVariable("HOME", first.Home);
+                    second.Run(RestartScript);
+                }
+            }
+        }
+
+        static IEnumerable<Wait> AudioAndExitScript(GameDriver d)
+        {
+            foreach (Wait w in Script(d)) yield return w;
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
+            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is AudioMenu, 5, "the audio menu");
+            yield return Wait.Until(() => MusicVolume(d) >= 0, 10, "the music");
+            Assert.Equal(0.5f, MusicVolume(d), 3);
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadLeft)) yield return w;
+            Assert.Equal(0.4f, MusicVolume(d), 3);
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu again");
+            // Exit Game is two down from Help & Options; B in its confirmation stays, A exits.
+            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu after B");
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation again");
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => false, 5, "the game to exit");
+        }
+
+        static IEnumerable<Wait> RestartScript(GameDriver d)
+        {
+            yield return Wait.Seconds(1);
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is QuickballStartScreen, 10, "the start screen");
+            // The music starts on the start screen, before the saved settings are read.
+            yield return Wait.Until(() => MusicVolume(d) >= 0, 10, "the music");
+            Assert.Equal(0.5f, MusicVolume(d), 3);
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is MainMenu, 5, "the main menu");
+            Assert.Equal(0.4f, d.Game.Settings.getFloatSetting("MusicVolume"), 3);
+            Assert.Equal(1, d.Game.Settings.getIntSetting("PeriodLength"));
+            Assert.Equal(0.4f, MusicVolume(d), 3);
+        }
+
+        [Fact]
+        public void TheTrialOffersPurchaseWhichNeedsLiveAndIsWithdrawnOncePaid()
+        {
+            try
+            {
+                using (GameDriver d = new GameDriver())
+                {
+                    d.Run(PurchaseScript);
+                }
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        static IEnumerable<Wait> PurchaseScript(GameDriver d)
+        {
+            foreach (Wait w in Script(d)) yield return w;
+            // Purchase is the last entry, one up from the first; the local profile is not on Live.
+            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is MessageDialog, 5, "the Live sign-in message");
+            Assert.True(Guide.IsTrialMode);
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu again");
+            // Once paid the entry goes and the selection moves up to Exit Game.
+            Guide.SimulateTrialMode = false;
+            yield return Wait.Frames(2);
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
+        }
+
+        [Fact]
+        public void AnUnreadableSettingsFileShowsTheStorageErrorAndKeepsTheDefaults()
+        {
+            using (GameDriver d = new GameDriver())
+            {
+                // A folder where the settings file should be cannot be read as one.
+                string game = Assembly.GetEntryAssembly().GetName().Name;
+                Directory.CreateDirectory(Path.Combine(d.Home, "SavedGames", game, "QuickballSettingsFile", "Settings", "settings.qb"));
+                d.Run(StorageErrorScript);
+            }
+        }
+
+        static IEnumerable<Wait> StorageErrorScript(GameDriver d)
+        {
+            // The start up to the press that leaves the start screen and loads the settings.
+            foreach (Wait w in Script(d).Take(5)) yield return w;
+            yield return Wait.Until(() => d.Top is MessageDialog, 5, "the storage error");
+            Assert.StartsWith("An error was encountered while reading", Field<string>(d.Top, "message"));
+            Assert.Equal(0.5f, d.Game.Settings.getFloatSetting("MusicVolume"), 3);
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu");
+        }
+
+        [Fact]
+        public void APopupTakesTheInputOverAMenuAndHandsItBackRefreshingTheMenu()
+        {
+            using (GameDriver d = new GameDriver())
+            {
+                d.Run(StackScript);
+            }
+        }
+
+        static IEnumerable<Wait> StackScript(GameDriver d)
+        {
+            foreach (Wait w in Script(d)) yield return w;
+            GameScreen menu = d.Top;
+            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
+            yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
+            // The menu stays drawn under the popup but gets no input: Down goes to the popup.
+            Assert.Equal(ScreenState.Active, menu.ScreenState);
+            Assert.False(menu.IsActive);
+            yield return d.Press(Buttons.DPadDown);
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top == menu, 5, "the popup to go");
+            Assert.True(menu.IsActive);
+            // Still on Exit Game.
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation again");
+            yield return d.Press(Buttons.B);
+            yield return Wait.Until(() => d.Top == menu, 5, "the popup to go again");
+
+            RefreshProbe probe = new RefreshProbe();
+            d.Game.ScreenManager.AddScreen(probe);
+            d.Game.ScreenManager.AddScreen(new MessageDialog("Over the probe"));
+            yield return Wait.Seconds(0.5);
+            Assert.False(probe.IsActive);
+            yield return d.Press(Buttons.A);
+            yield return Wait.Until(() => d.Top == probe, 5, "the message to go");
+            Assert.True(probe.IsActive);
+            Assert.Equal(1, probe.Refreshes);
+        }
+
+        sealed class RefreshProbe : MenuScreen
+        {
+            public int Refreshes;
+
+            public RefreshProbe() : base("PROBE")
+            {
+            }
+
+            public override void refreshScreen()
+            {
+                Refreshes++;
+            }
+        }
+
+        /// <summary>Never disposed, and kept from the finalizer: once a game is disposed, MonoGame crashes
+        /// starting the next game in this process.</summary>
+        static ExceptionGame s_crashScreen;
+
+        [Fact]
+        public void TheCrashScreenAnswersItsMessageBoxAndExitsByItself()
+        {
+            bool timedOut = false;
+            s_crashScreen = new ExceptionGame(new InvalidOperationException("A test crash"));
+            s_crashScreen.Components.Add(new Timeout(s_crashScreen, 10, () => timedOut = true));
+            s_crashScreen.Run();
+            Assert.False(timedOut, "The crash screen did not exit by itself.");
+        }
+
+        sealed class Timeout : GameComponent
+        {
+            readonly DateTime _end;
+            readonly Action _onTimeout;
+
+            public Timeout(Game game, double seconds, Action onTimeout) : base(game)
+            {
+                _end = DateTime.UtcNow.AddSeconds(seconds);
+                _onTimeout = onTimeout;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (DateTime.UtcNow > _end)
+                {
+                    _onTimeout();
+                    Game.Exit();
+                }
+            }
+        }
+
+        static IEnumerable<Wait> Presses(GameDriver d, params Buttons[] buttons)
+        {
+            foreach (Buttons b in buttons)
+                yield return d.Press(b);
+        }
+
+        /// <summary>The volume the playing background music was given, or -1 before it starts.</summary>
+        static float MusicVolume(GameDriver d)
+        {
+            Cue music = Field<Cue>(d.Game, "_bgMusicCue");
+            return music == null ? -1 : music.GetVariable("Volume");
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            Type type = target.GetType();
+            FieldInfo field = null;
+            while (field == null)
+            {
+                field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                type = type.BaseType;
+            }
+            return (T)field.GetValue(target);
         }
     }
 }

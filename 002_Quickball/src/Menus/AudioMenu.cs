@@ -43,10 +43,11 @@ namespace Quickball.Menus
             // this check.
             if (_selectedEntry == 2)
             {
-                // Music volume is reapplied only on new presses of A or the stick left or right
-                // after the base class has moved the slider, so the change takes effect at once;
-                // the other sliders are not pushed here.
-                if (input.isNewButtonDown(Buttons.A) ||input.isNewButtonDown(Buttons.LeftThumbstickLeft) ||   input.isNewButtonDown( Buttons.LeftThumbstickRight))
+                // Music volume is reapplied only on new presses of A or the stick or d-pad left or
+                // right after the base class has moved the slider, so the change takes effect at
+                // once; the other sliders are not pushed here.
+                if (input.isNewButtonDown(Buttons.A) ||input.isNewButtonDown(Buttons.LeftThumbstickLeft) ||   input.isNewButtonDown( Buttons.LeftThumbstickRight) ||
+                    input.isNewButtonDown(Buttons.DPadLeft) || input.isNewButtonDown(Buttons.DPadRight))
                 {
                     QuickballGame.getInstance().updateMusicVolume();
                 }

@@ -29,7 +29,14 @@ namespace PlatformUtil.Menu.Screens {
       }
     }
 
-    public MenuSetting(string text, GameSetting setting, float increment, bool repeat = false) : base( text)  {
+    /// <summary>
+    /// An entry whose screen handles the input itself (GameSetupScreen moves pads with left and
+    /// right): no repeat and no default input.
+    /// </summary>
+    public MenuSetting(string text, GameSetting setting, float increment) : this( text, setting, increment, false, false) {
+    }
+
+    public MenuSetting(string text, GameSetting setting, float increment, bool repeat) : base( text)  {
       _setting    = setting;
       _increment  = increment;
       _repeat     = repeat;

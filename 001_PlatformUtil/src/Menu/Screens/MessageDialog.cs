@@ -125,9 +125,8 @@ namespace PlatformUtil.Menu.Screens
             // Darken down any other screens that were drawn beneath the popup.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
 
-            // Center the message text in the viewport.
-            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
+            // Center the message text on the base screen, which the sprite scale maps to the viewport.
+            Vector2 viewportSize = SystemConstants.BASE_SCREEN_SIZE;
             Vector2 textSize = font.MeasureString(message);
             Vector2 textPosition = (viewportSize - textSize) / 2;
 

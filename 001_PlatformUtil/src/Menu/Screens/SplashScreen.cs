@@ -82,7 +82,7 @@ namespace PlatformUtil.Menu.Screens
                     return;
                 }
             }
-            else if (now - _startTime > 2 * _fadeInterval + _showTime)
+            else if (_startTime != -1L && now - _startTime > 2 * _fadeInterval + _showTime)
             {
                 exitSplashScreen();
             }
@@ -104,7 +104,7 @@ namespace PlatformUtil.Menu.Screens
                 input.isNewButtonDown(PlayerIndex.Two, Buttons.A) ||
                 input.isNewButtonDown(PlayerIndex.Three, Buttons.A) || 
                 input.isNewButtonDown(PlayerIndex.Four, Buttons.A);
-            if (aPressed)
+            if (aPressed && _startTime != -1L)
             {
                 // A skip is accepted only during the full-brightness hold. Presses during the
                 // fade-in are ignored, and further presses during the hold move the skip time
