@@ -828,10 +828,10 @@ namespace Quickball
 
             // Check AAS
             GameSetting setting = this._settingsLibrary.getSetting(GameResources.GS_UnlockAAS);
-            // Unlocking needs AI at Medium or above and a period length of 5. Settings already
+            // Unlocking needs AI at Good or above and a period length of 5. Settings already
             // unlocked are skipped, so each message appears once.
             if ((setting != null) && (!setting.getBoolValue()) && 
-                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.AVERAGE) && 
+                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.GOOD) && 
                 (this._gameInstance.Options.PeriodLength == 5) && (human > -1))
             {
                 // The margin is human score minus opponent score. For example, 30 - 10 = 20 is
@@ -847,7 +847,7 @@ namespace Quickball
             //Check BAS
             setting = this._settingsLibrary.getSetting(GameResources.GS_UnlockBAS);
             if ((setting != null) && (!setting.getBoolValue()) && 
-                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.AVERAGE) && 
+                (this._gameInstance.Options.AISkill >= Quickball.AI.AgentSkill.GOOD) && 
                 (this._gameInstance.Options.PeriodLength == 5) && (human > -1))
             {
                 // The opponent must finish on 12 points or fewer.

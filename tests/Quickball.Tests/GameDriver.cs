@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using PlatformUtil.Menu.Manager;
+using Quickball.Menus;
 
 namespace Quickball.Tests
 {
@@ -37,6 +39,9 @@ namespace Quickball.Tests
         public void Run(Func<GameDriver, IEnumerable<Wait>> script)
         {
             Exception failure = null;
+            // The loading screen keeps its frame, built on the sprite batch of the game that first
+            // drew it, in a static field: in this process each game needs its own.
+            typeof(LoadingScreen).GetField("_frame", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Game = new QuickballGame();
             s_games.Add(Game);
             if (s_pad == null)

@@ -317,7 +317,7 @@ namespace Quickball.LeagueObjects
     public void checkUnlocks()
     {
       // Only player 1 unlocks, only vs CPU, only for challenging+ levels
-      if (_numPlayers == 1 && _aiSkill >= Quickball.AI.AgentSkill.AVERAGE)
+      if (_numPlayers == 1 && _aiSkill >= Quickball.AI.AgentSkill.GOOD)
       { 
         TeamNames team = (TeamNames)getHighestScoringTeam();
         if (getUserForTeam(team) != null)

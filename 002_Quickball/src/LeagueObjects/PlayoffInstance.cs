@@ -230,11 +230,11 @@ namespace Quickball.LeagueObjects
 
         private void checkLegendsUnlock()
         {
-            // Unlocks need a single-player league whose user owns the champion. GOOD or higher
+            // Unlocks need a single-player league whose user owns the champion. AVERAGE or higher
             // opens slot 2, and only SUPERSTAR opens slot 5.
             if (_li.NumPlayers == 1 && _li.getUserForTeam(_champ) != null)
             {
-                if (_li.MinAISkill >= AgentSkill.GOOD)
+                if (_li.MinAISkill >= AgentSkill.AVERAGE)
                 {
                     _li.Notifications[2] =
                         UnlockableNotification.UNLOCKED;

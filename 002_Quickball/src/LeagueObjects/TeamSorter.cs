@@ -328,14 +328,16 @@ namespace Quickball.LeagueObjects
         {
             HeadToHeadResult cumulativeResult = new HeadToHeadResult();
 
-            // The loop includes WeeksCompleted itself, so the week now being played is counted
-            // too.
-            for (int i = 0; i <= li.WeeksCompleted; i++)
+            // Weeks are played in the league's own order, so the i-th week played is
+            // getActualWeek(i). The loop includes WeeksCompleted itself, so the week now being
+            // played is counted too.
+            for (int i = 0; i <= li.WeeksCompleted && i < League.NUM_WEEKS; i++)
             {
+                int week = li.getActualWeek(i);
                 for (int j = 0; j < 12; j++)
                 {
-                    LeagueGame lg = li.League.Schedule.getGame(i, j);
-                    GameResult res = li.League.SeasonResults.getGame(i, j);
+                    LeagueGame lg = li.League.Schedule.getGame(week, j);
+                    GameResult res = li.League.SeasonResults.getGame(week, j);
                     // we've run out of season, break
                     if (lg == null || res == null)
                     {

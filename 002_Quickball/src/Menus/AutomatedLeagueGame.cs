@@ -324,10 +324,12 @@ namespace Quickball.Menus
             if (_gameOver)
             {
                 // Once the game is over, the same menu entry closes the screen. Season stats are
-                // merged only at this point, exactly once, and the result is recorded as an
-                // overtime game if a fourth period was played.
+                // merged only at this point, exactly once, and, as for a played match, only
+                // outside the playoffs. The result is recorded as an overtime game if a fourth
+                // period was played.
                 this.OnCancel();
-                updatePlayerLeagueStats(); // update the player league stats with the ones from this game
+                if (!_playoffs)
+                    updatePlayerLeagueStats(); // update the player league stats with the ones from this game
 
                 if (_callingScreen is LeagueHomeScreen)
                     ((LeagueHomeScreen) _callingScreen).updateScreen();

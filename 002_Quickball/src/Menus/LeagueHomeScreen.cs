@@ -381,6 +381,13 @@ namespace Quickball.Menus
             // first game of the next week.
             Int32 onDeckWeek = _leagueInstance.Week;
             Int32 onDeckGame = _leagueInstance.Game + 1;
+            // No game of the season follows its last one, so none is on deck then or in the
+            // playoffs.
+            if (_leagueInstance.Playoffs != null ||
+                (_leagueInstance.WeeksCompleted == League.NUM_WEEKS - 1 && onDeckGame >= 12))
+            {
+                return null;
+            }
             if (onDeckGame >= 12)
             {
                 onDeckGame = 0;

@@ -240,7 +240,8 @@ namespace Quickball.Menus
 
             // base.HandleInput runs first so the menu entry has handled the press before the table
             // reads the setting again.
-            if (input.isNewButtonDown(Buttons.LeftThumbstickLeft) || input.isNewButtonDown(Buttons.LeftThumbstickRight))
+            if (input.isNewButtonDown(Buttons.LeftThumbstickLeft) || input.isNewButtonDown(Buttons.LeftThumbstickRight) ||
+                input.isNewButtonDown(Buttons.DPadLeft) || input.isNewButtonDown(Buttons.DPadRight))
             {
                 updateTable();
             }
