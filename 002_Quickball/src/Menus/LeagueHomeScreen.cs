@@ -157,26 +157,34 @@ namespace Quickball.Menus
             }
             else
             {
-                String visitingTeamController = _leagueInstance.getUserForTeam(nextGame.VisitingTeam);
-                String homeTeamController = _leagueInstance.getUserForTeam(nextGame.HomeTeam);
+                launchLeagueGame(this, _leagueInstance, nextGame, getMatchupString(_leagueInstance, nextGame), _playoffs);
+            }
+        }
 
-                // No human controls either team, so the game is simulated without a setup screen.
-                if (String.IsNullOrEmpty(homeTeamController) && String.IsNullOrEmpty(visitingTeamController))
-                {
-                    this.ScreenManager.AddScreen(new AutomatedLeagueGame(_leagueInstance, this, nextGame.VisitingTeam, nextGame.HomeTeam, getMatchupString(nextGame), _playoffs));
-                }
-                else if (!String.IsNullOrEmpty(homeTeamController) && !String.IsNullOrEmpty(visitingTeamController))
-                {
-                    this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.HOME_TEAM, ControlTeam.VISITING_TEAM, visitingTeamController, homeTeamController));
-                }
-                else if (!String.IsNullOrEmpty(homeTeamController))
-                {
-                    this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.HOME_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
-                }
-                else if (!String.IsNullOrEmpty(visitingTeamController))
-                {
-                    this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.VISITING_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
-                }
+        /// <summary>
+        /// Plays a league game from the given screen, a season game or a playoff game alike.
+        /// </summary>
+        internal static void launchLeagueGame(MenuScreen callingScreen, LeagueInstance li, LeagueGame nextGame, String matchup, Boolean playoffs)
+        {
+            String visitingTeamController = li.getUserForTeam(nextGame.VisitingTeam);
+            String homeTeamController = li.getUserForTeam(nextGame.HomeTeam);
+
+            // No human controls either team, so the game is simulated without a setup screen.
+            if (String.IsNullOrEmpty(homeTeamController) && String.IsNullOrEmpty(visitingTeamController))
+            {
+                callingScreen.ScreenManager.AddScreen(new AutomatedLeagueGame(li, callingScreen, nextGame.VisitingTeam, nextGame.HomeTeam, matchup, playoffs));
+            }
+            else if (!String.IsNullOrEmpty(homeTeamController) && !String.IsNullOrEmpty(visitingTeamController))
+            {
+                callingScreen.ScreenManager.AddScreen(new GameSetupScreen(li.League, nextGame.VisitingTeam, nextGame.HomeTeam, li, ControlTeam.HOME_TEAM, ControlTeam.VISITING_TEAM, visitingTeamController, homeTeamController));
+            }
+            else if (!String.IsNullOrEmpty(homeTeamController))
+            {
+                callingScreen.ScreenManager.AddScreen(new GameSetupScreen(li.League, nextGame.VisitingTeam, nextGame.HomeTeam, li, ControlTeam.HOME_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
+            }
+            else if (!String.IsNullOrEmpty(visitingTeamController))
+            {
+                callingScreen.ScreenManager.AddScreen(new GameSetupScreen(li.League, nextGame.VisitingTeam, nextGame.HomeTeam, li, ControlTeam.VISITING_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
             }
         }
 
@@ -397,7 +405,7 @@ namespace Quickball.Menus
             return _leagueInstance.League.Schedule.getGame(onDeckWeek, onDeckGame);
         }
 
-        private String getMatchupString(LeagueGame game)
+        internal static String getMatchupString(LeagueInstance li, LeagueGame game)
         {
             if (game == null)
             {
@@ -405,16 +413,16 @@ namespace Quickball.Menus
             }
 
             String matchup;
-            String visitingTeam = _leagueInstance.League.Teams[(Int32)game.VisitingTeam].Abbreviation;
-            String controller = _leagueInstance.getUserForTeam(game.VisitingTeam);
+            String visitingTeam = li.League.Teams[(Int32)game.VisitingTeam].Abbreviation;
+            String controller = li.getUserForTeam(game.VisitingTeam);
 
             if (!String.IsNullOrEmpty(controller))
             {
                 visitingTeam += " (" + controller + ")";
             }
 
-            String homeTeam = _leagueInstance.League.Teams[(Int32)game.HomeTeam].Abbreviation;
-            controller = _leagueInstance.getUserForTeam(game.HomeTeam);
+            String homeTeam = li.League.Teams[(Int32)game.HomeTeam].Abbreviation;
+            controller = li.getUserForTeam(game.HomeTeam);
 
             if (!String.IsNullOrEmpty(controller))
             {
@@ -432,7 +440,7 @@ namespace Quickball.Menus
             String text;
             if (nextGame != null)
             {
-                text = "Next Game: " + getMatchupString(nextGame);
+                text = "Next Game: " + getMatchupString(_leagueInstance, nextGame);
             }
             else
             {
@@ -448,7 +456,7 @@ namespace Quickball.Menus
             LeagueGame onDeck = getOnDeckLeagueGame();
             if (onDeck != null)
             {
-                _onDeckGame = "On Deck: " + getMatchupString(onDeck);
+                _onDeckGame = "On Deck: " + getMatchupString(_leagueInstance, onDeck);
             }
             else
             {

@@ -122,26 +122,7 @@ namespace Quickball.Menus
             }
 
             LeagueGame nextGame = playoffs.getNextGame();
-            String visitingTeamController = _leagueInstance.getUserForTeam(nextGame.VisitingTeam);
-            String homeTeamController = _leagueInstance.getUserForTeam(nextGame.HomeTeam);
-
-            // No human controls either team, so the game is simulated without a setup screen.
-            if (String.IsNullOrEmpty(homeTeamController) && String.IsNullOrEmpty(visitingTeamController))
-            {
-                this.ScreenManager.AddScreen(new AutomatedLeagueGame(_leagueInstance, this, nextGame.VisitingTeam, nextGame.HomeTeam, getMatchupString(nextGame), true));
-            }
-            else if (!String.IsNullOrEmpty(homeTeamController) && !String.IsNullOrEmpty(visitingTeamController))
-            {
-                this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.HOME_TEAM, ControlTeam.VISITING_TEAM, visitingTeamController, homeTeamController));
-            }
-            else if (!String.IsNullOrEmpty(homeTeamController))
-            {
-                this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.HOME_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
-            }
-            else if (!String.IsNullOrEmpty(visitingTeamController))
-            {
-                this.ScreenManager.AddScreen(new GameSetupScreen(_leagueInstance.League, nextGame.VisitingTeam, nextGame.HomeTeam, _leagueInstance, ControlTeam.VISITING_TEAM, ControlTeam.NONE, visitingTeamController, homeTeamController));
-            }
+            LeagueHomeScreen.launchLeagueGame(this, _leagueInstance, nextGame, LeagueHomeScreen.getMatchupString(_leagueInstance, nextGame), true);
         }
 
         #endregion
@@ -201,30 +182,6 @@ namespace Quickball.Menus
             }
 
             return "(" + _leagueInstance.Playoffs.getSeed(team) + ") " + _leagueInstance.League.Teams[(Int32)team].Abbreviation;
-        }
-
-        private String getMatchupString(LeagueGame game)
-        {
-            String matchup;
-            String visitingTeam = _leagueInstance.League.Teams[(Int32)game.VisitingTeam].Abbreviation;
-            String controller = _leagueInstance.getUserForTeam(game.VisitingTeam);
-
-            if (!String.IsNullOrEmpty(controller))
-            {
-                visitingTeam += " (" + controller + ")";
-            }
-
-            String homeTeam = _leagueInstance.League.Teams[(Int32)game.HomeTeam].Abbreviation;
-            controller = _leagueInstance.getUserForTeam(game.HomeTeam);
-
-            if (!String.IsNullOrEmpty(controller))
-            {
-                homeTeam += " (" + controller + ")";
-            }
-
-            matchup = visitingTeam + " at " + homeTeam;
-
-            return matchup;
         }
 
         /// <summary>
@@ -307,7 +264,7 @@ namespace Quickball.Menus
                 return;
             }
 
-            String text = "Next Game: " + GAME_NAMES[playoffs.GameIndex] + ", " + getMatchupString(playoffs.getNextGame());
+            String text = "Next Game: " + GAME_NAMES[playoffs.GameIndex] + ", " + LeagueHomeScreen.getMatchupString(_leagueInstance, playoffs.getNextGame());
 
             // Centres the entry horizontally, as on the league home screen.
             int measure = (int)_nextGameEntry.Font.MeasureString(text).X;
