@@ -258,9 +258,9 @@ namespace Quickball.FieldObjects {
                     }
 
 
-                    // During a stoppage, once in-bounds play is armed, the ball coming to rest
-                    // outside the field bounds restarts play.
-                    if( _game.GameInstance.InBoundsReady && !_game.GameInstance.isInBounds( getActualBallPosition() ) && _game.GameInstance.State == GameState.STOPPAGE ) {
+                    // During a stoppage, once in-bounds play is armed, an inbound pass that
+                    // nobody catches restarts play where it lands inside the field bounds.
+                    if( _game.GameInstance.InBoundsReady && _game.GameInstance.isInBounds( getActualBallPosition() ) && _game.GameInstance.State == GameState.STOPPAGE ) {
                         _game.GameInstance.setGameState( GameState.IN_GAME );
                     }
                 }

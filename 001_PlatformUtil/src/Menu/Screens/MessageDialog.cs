@@ -88,6 +88,14 @@ namespace PlatformUtil.Menu.Screens
         /// </input>
         public override void HandleInput(InputProcessor input)
         {
+            // Like a menu, a message shown on the way back from a match lets the button that
+            // ended the match go by.
+            if (ScreenManager.IgnoreInput)
+            {
+                ScreenManager.IgnoreInput = false;
+                return;
+            }
+
             // A is tested first, so if A and B are both newly pressed in one frame only Accepted
             // is raised.
             if (input.isNewButtonDown(Buttons.A))
