@@ -41,7 +41,7 @@ namespace ContentGenerator
             Save(contentDir, "Font", fontDir, Regular, 22);
             Save(contentDir, "Huge", fontDir, Bold, 96);
             Save(contentDir, "Lettering", fontDir, Bold, 64);
-            Save(contentDir, "Scoreboard", fontDir, Bold, 30);
+            Save(contentDir, "Scoreboard", fontDir, Bold, 24);
             Save(contentDir, "Zyphyte", fontDir, Regular, 52);
             Save(contentDir, "ZyphyteSmall", fontDir, Regular, 34);
             Save(contentDir, "ZyphyteTiny", fontDir, Regular, 22);

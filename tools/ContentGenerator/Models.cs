@@ -71,15 +71,16 @@ namespace ContentGenerator
             Save(contentDir, "meshes/ball/sphere", ball, "", null);
 
             // A player-sized box standing on y = 0, facing +z (Player turns the model by heading + 90
-            // degrees): about 8 x 18 x 5 units at the baseline scale 9.2, next to a 2.2-radius ball
-            Mesh player = Box(-0.45f, 0f, -0.25f, 0.45f, 2f, 0.25f);
+            // degrees). The model is in feet and the world in inches: Player scales it by 9.2 to 12
+            // for heights of 66 to 80, which the rules use as his reach (catches, saves, jumps).
+            Mesh player = Box(-0.9f, 0f, -0.5f, 0.9f, 6.5f, 0.5f);
             string[] boneNames = { "BallPoint", "ChestEmitter", "LeftFootEmitter", "RightFootEmitter" };
             float[][] bonePositions =
             {
-                new[] { 0f, 1f, 0.5f },          // carried ball, in front at hand height
-                new[] { 0f, 1.45f, 0.25f },      // chest front
-                new[] { 0.2f, 0f, 0f },          // left foot (the model faces +z, so its left is +x)
-                new[] { -0.2f, 0f, 0f },
+                new[] { 0f, 2.6f, 1f },          // carried ball, in front at hand height
+                new[] { 0f, 4.7f, 0.5f },        // chest front
+                new[] { 0.4f, 0f, 0f },          // left foot (the model faces +z, so its left is +x)
+                new[] { -0.4f, 0f, 0f },
             };
             Save(contentDir, "meshes/player/player4", player, "", WritePlayerTag, boneNames, bonePositions);
 
