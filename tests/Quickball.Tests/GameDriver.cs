@@ -91,6 +91,43 @@ namespace Quickball.Tests
             });
         }
 
+        public IEnumerable<Wait> Presses(params Buttons[] buttons)
+        {
+            foreach (Buttons button in buttons)
+                yield return Press(button);
+        }
+
+        /// <summary>From the program's start through the splash and start screens to the main menu.</summary>
+        public IEnumerable<Wait> ToMainMenu()
+        {
+            yield return Wait.Seconds(1);
+            yield return Press(Buttons.A);
+            yield return Wait.Until(() => Top is QuickballStartScreen, 10, "the start screen");
+            yield return Wait.Seconds(1);
+            yield return Press(Buttons.A);
+            yield return Wait.Until(() => Top is MainMenu, 10, "the main menu");
+            yield return Wait.Seconds(0.6);
+        }
+
+        /// <summary>Runs one script in a game of its own, on a fresh HOME.</summary>
+        public static void Play(Func<GameDriver, IEnumerable<Wait>> script)
+        {
+            using (GameDriver d = new GameDriver())
+                d.Run(script);
+        }
+
+        /// <summary>Reads a field the game's classes keep to themselves.</summary>
+        public static T Field<T>(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
         sealed class ScriptRunner : GameComponent
         {
             readonly Action _step;

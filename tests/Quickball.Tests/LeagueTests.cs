@@ -21,22 +21,6 @@ namespace Quickball.Tests
     {
         #region Helpers shared with PlayoffTests
 
-        internal static void Run(Func<GameDriver, IEnumerable<Wait>> script)
-        {
-            using (GameDriver d = new GameDriver())
-                d.Run(script);
-        }
-
-        internal static IEnumerable<Wait> ToMainMenu(GameDriver d)
-        {
-            yield return Wait.Seconds(1);
-            yield return Press(d, Buttons.A);
-            yield return Wait.Until(() => d.Top is QuickballStartScreen, 10, "the start screen");
-            yield return Wait.Seconds(1);
-            yield return Press(d, Buttons.A);
-            yield return Wait.Until(() => d.Top is MainMenu, 10, "the main menu");
-        }
-
         internal static Wait Top<T>(GameDriver d)
         {
             return Wait.Until(() => d.Top is T, 5, typeof(T).Name);
@@ -45,36 +29,6 @@ namespace Quickball.Tests
         internal static Wait Active<T>(GameDriver d)
         {
             return Wait.Until(() => d.Top is T && d.Top.ScreenState == ScreenState.Active, 5, typeof(T).Name + " active");
-        }
-
-        /// <summary>
-        /// Like GameDriver.Press, but held and then let go for a tenth of a second each as well as
-        /// four frames: after a slow frame the game runs several updates on one reading of the pad,
-        /// and a press counted in frames alone can then pass unseen.
-        /// </summary>
-        internal static Wait Press(GameDriver d, Buttons button)
-        {
-            d.Pad.Set(button, true);
-            bool down = true;
-            int frames = 0;
-            DateTime since = DateTime.UtcNow;
-            return Wait.When(() =>
-            {
-                if (++frames < 4 || DateTime.UtcNow - since < TimeSpan.FromSeconds(0.1))
-                    return false;
-                if (!down)
-                    return true;
-                d.Pad.Set(button, false);
-                down = false;
-                frames = 0;
-                since = DateTime.UtcNow;
-                return false;
-            });
-        }
-
-        internal static IEnumerable<Wait> Presses(GameDriver d, params Buttons[] buttons)
-        {
-            return buttons.Select(b => Press(d, b));
         }
 
         /// <summary>
@@ -88,18 +42,6 @@ namespace Quickball.Tests
             foreach (char c in text + "\r")
                 raise.Invoke(d.Game.Window, new object[] { new TextInputEventArgs(c, c == '\r' ? Keys.Enter : Keys.None) });
             return Wait.Frames(2);
-        }
-
-        /// <summary>Reads a field the screens keep to themselves.</summary>
-        internal static T Field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
         }
 
         /// <summary>A one-player season as the new season menu makes it, its stats reset as the league home does.</summary>
@@ -139,10 +81,10 @@ namespace Quickball.Tests
         /// <summary>From the main menu, its cursor that many entries above League Play, to Load Season.</summary>
         internal static IEnumerable<Wait> ToLoadSeason(GameDriver d, int downs = 2)
         {
-            foreach (Wait w in Presses(d, Enumerable.Repeat(Buttons.DPadDown, downs).Append(Buttons.A).ToArray())) yield return w;
+            foreach (Wait w in d.Presses(Enumerable.Repeat(Buttons.DPadDown, downs).Append(Buttons.A).ToArray())) yield return w;
             yield return Top<LeagueScreen>(d);
-            yield return Press(d, Buttons.DPadDown);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.DPadDown);
+            yield return d.Press(Buttons.A);
             yield return Top<LoadLeagueScreen>(d);
         }
 
@@ -151,9 +93,9 @@ namespace Quickball.Tests
         {
             yield return Top<AutomatedLeagueGame>(d);
             while (d.Game.ScreenManager.ButtonOverlay.StrButtonA != "Exit Game")
-                yield return Press(d, Buttons.A);
+                yield return d.Press(Buttons.A);
             object game = d.Top;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Wait.Until(() => d.Top != game && d.Top.ScreenState == ScreenState.Active, 5, "the simulated game to close");
         }
 
@@ -162,15 +104,15 @@ namespace Quickball.Tests
         [Fact]
         public void ANewSeasonIsNamedSetUpAndPickedToTheLeagueHomeAndSaved()
         {
-            Run(NewSeasonScript);
+            GameDriver.Play(NewSeasonScript);
         }
 
         static IEnumerable<Wait> NewSeasonScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Top<LeagueScreen>(d);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<CreateNewSeasonMenu>(d);
 
             // A name over 24 characters, then one with other characters, each gives its message and
@@ -179,32 +121,32 @@ namespace Quickball.Tests
             string[] messages = { "24 characters", "letters, numbers and spaces" };
             for (int i = 0; i < names.Length; i++)
             {
-                yield return Press(d, Buttons.A);
+                yield return d.Press(Buttons.A);
                 yield return Wait.Until(() => Guide.IsVisible, 5, "the keyboard");
                 yield return Type(d, names[i]);
                 if (i == messages.Length)
                     break;
                 yield return Top<MessageDialog>(d);
-                Assert.Contains(messages[i], Field<string>(d.Top, "message"));
-                yield return Press(d, Buttons.A);
+                Assert.Contains(messages[i], GameDriver.Field<string>(d.Top, "message"));
+                yield return d.Press(Buttons.A);
                 yield return Top<CreateNewSeasonMenu>(d);
             }
             yield return Wait.Frames(10);
             Assert.IsType<CreateNewSeasonMenu>(d.Top);
 
             // AI Skill one up (Good), Period Length one down (3), then Create.
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Top<TeamSelectScreen>(d);
 
             // A player name over 8 characters gives the team back; a good one keeps it.
-            yield return Press(d, Buttons.DPadRight);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.DPadRight);
+            yield return d.Press(Buttons.A);
             yield return Wait.Until(() => Guide.IsVisible, 5, "the keyboard");
             yield return Type(d, "Ninechars");
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             Assert.True(Guide.IsVisible, "the team was not given back for another pick");
             yield return Type(d, "Alice");
-            yield return Press(d, Buttons.Start);
+            yield return d.Press(Buttons.Start);
             yield return Top<LeagueHomeScreen>(d);
 
             LeagueSaveData save = ReadSave(d, "Season Twenty Four Chars");
@@ -216,12 +158,12 @@ namespace Quickball.Tests
         [Fact]
         public void ASimulatedNextGameIsRecordedInTheStandingsAndSaved()
         {
-            Run(SimulatedGameScript);
+            GameDriver.Play(SimulatedGameScript);
         }
 
         static IEnumerable<Wait> SimulatedGameScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             LeagueInstance li = NewSeason(d, "Sim", AgentSkill.AVERAGE);
             int week = li.Week;
             LeagueGame game = d.Game.League.Schedule.getGame(week, 0);
@@ -229,9 +171,9 @@ namespace Quickball.Tests
             d.Game.doStorageOperation(li.saveLeague, true);
 
             foreach (Wait w in ToLoadSeason(d)) yield return w;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<LeagueHomeScreen>(d);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             foreach (Wait w in PlaySimulatedGame(d)) yield return w;
             Assert.IsType<LeagueHomeScreen>(d.Top);
 
@@ -250,15 +192,12 @@ namespace Quickball.Tests
         [Fact]
         public void AHumanGameGoesThroughGameSetupToTheMatchAndIsRecordedWhenTheMatchEnds()
         {
-            Run(HumanGameScript);
+            GameDriver.Play(HumanGameScript);
         }
 
         static IEnumerable<Wait> HumanGameScript(GameDriver d)
         {
-            // The loading screen keeps the frame it first drew, with that game's sprite batch, for
-            // the whole process; an earlier test's game may have drawn it.
-            typeof(LoadingScreen).GetField("_frame", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             LeagueInstance li = NewSeason(d, "Match", AgentSkill.AVERAGE);
             int week = li.Week;
             LeagueGame game = d.Game.League.Schedule.getGame(week, 0);
@@ -266,11 +205,11 @@ namespace Quickball.Tests
             d.Game.doStorageOperation(li.saveLeague, true);
 
             foreach (Wait w in ToLoadSeason(d)) yield return w;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<LeagueHomeScreen>(d);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<GameSetupScreen>(d);
-            yield return Press(d, Buttons.Start);
+            yield return d.Press(Buttons.Start);
             yield return Wait.Until(() => d.Game.GameInstance != null, 10, "the match");
             GameInstance gi = d.Game.GameInstance;
             Team home = d.Game.League.Teams[(int)game.HomeTeam];
@@ -289,7 +228,7 @@ namespace Quickball.Tests
             d.Pad.Set(Buttons.A, false);
             int[] score = { gi.Teams[GameInstance.VISITING_TEAM].Score, home.Score };
             yield return Wait.Seconds(0.5);
-            yield return Press(d, Buttons.B);
+            yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Game.GameInstance == null, 10, "the match to close");
             yield return Active<LeagueHomeScreen>(d);
 
@@ -303,12 +242,12 @@ namespace Quickball.Tests
         [Fact]
         public void LoadSeasonListsTheSavedSeasonsLoadsOneWhereItStoodAndDeletesOneWhenAsked()
         {
-            Run(LoadSeasonScript);
+            GameDriver.Play(LoadSeasonScript);
         }
 
         static IEnumerable<Wait> LoadSeasonScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             d.Game.doStorageOperation(NewSeason(d, "Alpha", AgentSkill.AVERAGE).saveLeague, true);
             LeagueInstance beta = NewSeason(d, "Beta", AgentSkill.POOR);
             beta.setLeaguePlayer(0, "Me", TeamNames.DALLAS);
@@ -316,113 +255,113 @@ namespace Quickball.Tests
                 beta.addResult(i, 2, false); // each result saves the season
 
             foreach (Wait w in ToLoadSeason(d)) yield return w;
-            List<LeagueSaveData> listed = Field<List<LeagueSaveData>>(d.Top, "_leagues");
+            List<LeagueSaveData> listed = GameDriver.Field<List<LeagueSaveData>>(d.Top, "_leagues");
             Assert.Equal(new[] { "Alpha", "Beta" }, listed.Select(s => s.Name));
             Assert.Equal(new[] { 1, 1 }, new[] { listed[1].WeeksCompleted, listed[1].Game }); // "Beta - Week 2, Game 2"
 
-            yield return Press(d, Buttons.DPadDown);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.DPadDown);
+            yield return d.Press(Buttons.A);
             yield return Top<LeagueHomeScreen>(d);
-            LeagueInstance loaded = Field<LeagueInstance>(d.Top, "_leagueInstance");
+            LeagueInstance loaded = GameDriver.Field<LeagueInstance>(d.Top, "_leagueInstance");
             Assert.Equal("Beta", loaded.Name);
             Assert.Equal(new[] { beta.Week, 1 }, new[] { loaded.Week, loaded.Game });
             Assert.Equal("Me", loaded.getUserForTeam(TeamNames.DALLAS));
             Assert.Equal(26, Enumerable.Range(0, 24).Select(t => d.Game.League.Teams[t].SeasonStats).Sum(s => s.Wins + s.Losses + s.Ties));
 
             // Back to the main menu and Load Season again: X asks, B keeps the season, A deletes it.
-            yield return Press(d, Buttons.B);
+            yield return d.Press(Buttons.B);
             yield return Top<MainMenu>(d);
             foreach (Wait w in ToLoadSeason(d, 0)) yield return w;
             foreach (Buttons answer in new[] { Buttons.B, Buttons.A })
             {
                 Assert.True(File.Exists(SavePath(d, "Alpha")), "a season was deleted without a yes");
-                yield return Press(d, Buttons.X);
+                yield return d.Press(Buttons.X);
                 yield return Top<ConfirmationDialog>(d);
-                yield return Press(d, answer);
+                yield return d.Press(answer);
                 yield return Top<LoadLeagueScreen>(d);
             }
             Assert.False(File.Exists(SavePath(d, "Alpha")));
             Assert.True(File.Exists(SavePath(d, "Beta")));
-            Assert.Equal(new[] { "Beta" }, Field<List<LeagueSaveData>>(d.Top, "_leagues").Select(s => s.Name));
+            Assert.Equal(new[] { "Beta" }, GameDriver.Field<List<LeagueSaveData>>(d.Top, "_leagues").Select(s => s.Name));
         }
 
         [Fact]
         public void TheLeagueHomeOpensTeamDetailAndTheLeagueInfoScreens()
         {
-            Run(HomeAndInfoScript);
+            GameDriver.Play(HomeAndInfoScript);
         }
 
         static IEnumerable<Wait> HomeAndInfoScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             LeagueInstance li = NewSeason(d, "Info", AgentSkill.AVERAGE);
             li.setLeaguePlayer(0, "Me", TeamNames.MIAMI);
             li.addResult(7, 3, false);
             foreach (Wait w in ToLoadSeason(d)) yield return w;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<LeagueHomeScreen>(d);
             LeagueHomeScreen home = (LeagueHomeScreen)d.Top;
 
             // The highlight starts on the human's team; Y shows it, and Y again its team stats.
-            yield return Press(d, Buttons.Y);
+            yield return d.Press(Buttons.Y);
             yield return Top<TeamDetailScreen>(d);
-            Assert.Equal(TeamNames.MIAMI, Field<TeamNames>(d.Top, "_teamIndex"));
-            yield return Press(d, Buttons.Y);
+            Assert.Equal(TeamNames.MIAMI, GameDriver.Field<TeamNames>(d.Top, "_teamIndex"));
+            yield return d.Press(Buttons.Y);
             yield return Top<StatsScreen>(d);
-            Assert.Equal((int)TeamNames.MIAMI, Field<int>(d.Top, "_teamIndex"));
-            foreach (Wait w in Presses(d, Buttons.B, Buttons.B)) yield return w;
+            Assert.Equal((int)TeamNames.MIAMI, GameDriver.Field<int>(d.Top, "_teamIndex"));
+            foreach (Wait w in d.Presses(Buttons.B, Buttons.B)) yield return w;
             yield return Wait.Until(() => d.Top == home, 5, "the league home");
 
             // Right moves the highlight to the other conference's table.
-            yield return Press(d, Buttons.DPadRight);
-            yield return Press(d, Buttons.Y);
+            yield return d.Press(Buttons.DPadRight);
+            yield return d.Press(Buttons.Y);
             yield return Top<TeamDetailScreen>(d);
-            Assert.Equal(Division.BETA_EAST, d.Game.League.Teams[(int)Field<TeamNames>(d.Top, "_teamIndex")].Division);
-            yield return Press(d, Buttons.B);
+            Assert.Equal(Division.BETA_EAST, d.Game.League.Teams[(int)GameDriver.Field<TeamNames>(d.Top, "_teamIndex")].Division);
+            yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top == home, 5, "the league home");
 
-            yield return Press(d, Buttons.X);
+            yield return d.Press(Buttons.X);
             yield return Top<LeagueInfoMenu>(d);
             LeagueInfoMenu info = (LeagueInfoMenu)d.Top;
 
             // Leaders: the D-pad changes the category and the table with it.
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Top<StatsScreen>(d);
-            Assert.Equal(-1, Field<int>(d.Top, "_teamIndex"));
-            yield return Press(d, Buttons.DPadRight);
-            Assert.Equal(StatsScreen.STAT_CATEGORY_GOALS, Field<string[]>(Field<object>(d.Top, "_table"), "_columnHeaders")[3]);
-            yield return Press(d, Buttons.B);
+            Assert.Equal(-1, GameDriver.Field<int>(d.Top, "_teamIndex"));
+            yield return d.Press(Buttons.DPadRight);
+            Assert.Equal(StatsScreen.STAT_CATEGORY_GOALS, GameDriver.Field<string[]>(GameDriver.Field<object>(d.Top, "_table"), "_columnHeaders")[3]);
+            yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top == info, 5, "league info");
 
             // Schedule: 20 week pages.
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Top<ScheduleScreen>(d);
-            foreach (Wait w in Presses(d, Enumerable.Repeat(Buttons.DPadRight, 20).ToArray())) yield return w;
-            Assert.Equal(19, Field<int>(d.Top, "_currentWeek"));
-            yield return Press(d, Buttons.B);
+            foreach (Wait w in d.Presses(Enumerable.Repeat(Buttons.DPadRight, 20).ToArray())) yield return w;
+            Assert.Equal(19, GameDriver.Field<int>(d.Top, "_currentWeek"));
+            yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top == info, 5, "league info");
 
             foreach (bool alpha in new[] { true, false })
             {
-                foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.A)) yield return w;
+                foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.A)) yield return w;
                 yield return Top<PlayoffRaceMenu>(d);
-                Assert.Equal(alpha, Field<bool>(d.Top, "_alphaConf"));
-                yield return Press(d, Buttons.B);
+                Assert.Equal(alpha, GameDriver.Field<bool>(d.Top, "_alphaConf"));
+                yield return d.Press(Buttons.B);
                 yield return Wait.Until(() => d.Top == info, 5, "league info");
             }
 
             // AI Skill: changed here, it is the league's once B leaves.
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadRight, Buttons.B)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadRight, Buttons.B)) yield return w;
             yield return Wait.Until(() => d.Top == home, 5, "the league home");
-            Assert.Equal(AgentSkill.GOOD, Field<LeagueInstance>(home, "_leagueInstance").AISkill);
-            yield return Press(d, Buttons.B);
+            Assert.Equal(AgentSkill.GOOD, GameDriver.Field<LeagueInstance>(home, "_leagueInstance").AISkill);
+            yield return d.Press(Buttons.B);
             yield return Top<MainMenu>(d);
         }
 
         [Fact]
         public void StandingsRankByPointsThenHeadToHeadThenPointDifferential()
         {
-            Run(StandingsScript);
+            GameDriver.Play(StandingsScript);
         }
 
         static IEnumerable<Wait> StandingsScript(GameDriver d)
@@ -476,7 +415,7 @@ namespace Quickball.Tests
         [Fact]
         public void ASeasonPlaysEveryScheduledWeekOnceInItsOwnOrderThenStartsThePlayoffs()
         {
-            Run(SeasonWalkScript);
+            GameDriver.Play(SeasonWalkScript);
         }
 
         static IEnumerable<Wait> SeasonWalkScript(GameDriver d)
@@ -512,7 +451,7 @@ namespace Quickball.Tests
         [Fact]
         public void ASavedSeasonLoadsBackAsItStood()
         {
-            Run(RoundTripScript);
+            GameDriver.Play(RoundTripScript);
         }
 
         static IEnumerable<Wait> RoundTripScript(GameDriver d)

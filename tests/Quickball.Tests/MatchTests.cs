@@ -17,22 +17,10 @@ namespace Quickball.Tests
 {
     public class MatchTests
     {
-        /// <summary>From the program's start through the splash and start screens to the main menu.</summary>
-        internal static IEnumerable<Wait> ToMainMenu(GameDriver d)
-        {
-            yield return Wait.Seconds(1);
-            yield return d.Press(Buttons.A);
-            yield return Wait.Until(() => d.Top is QuickballStartScreen, 10, "the start screen");
-            yield return Wait.Seconds(1);
-            yield return d.Press(Buttons.A);
-            yield return Wait.Until(() => d.Top is MainMenu, 10, "the main menu");
-            yield return Wait.Seconds(0.6);
-        }
-
         /// <summary>Main menu, Quick Game, the intro skipped with A, until the surge starts play.</summary>
         static IEnumerable<Wait> ToQuickGame(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             yield return d.Press(Buttons.DPadDown);
             yield return d.Press(Buttons.A);
@@ -42,23 +30,15 @@ namespace Quickball.Tests
             yield return Wait.Until(() => d.Game.GameInstance.State == GameState.IN_GAME, 15, "the surge");
         }
 
-        static void Run(Func<GameDriver, IEnumerable<Wait>> script)
-        {
-            using (GameDriver d = new GameDriver())
-            {
-                d.Run(script);
-            }
-        }
-
         [Fact]
         public void ExhibitionPicksTeamsAndSetsUpTheMatch()
         {
-            Run(d => Exhibition(d));
+            GameDriver.Play(d => Exhibition(d));
         }
 
         static IEnumerable<Wait> Exhibition(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             yield return d.Press(Buttons.A);
             yield return Wait.Until(() => d.Top is TeamSelectScreen, 5, "team select");
@@ -96,13 +76,13 @@ namespace Quickball.Tests
         [Fact]
         public void QuickGameGivesTheHomeTeamToThePadThatChoseIt()
         {
-            Run(d => QuickGame(d));
+            GameDriver.Play(d => QuickGame(d));
         }
 
         /// <summary>Pad one goes down to Quick Game; a second pad plugged in chooses it.</summary>
         static IEnumerable<Wait> QuickGameOnPadTwo(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             VirtualPad two = new VirtualPad();
             yield return Wait.Seconds(0.3);
@@ -132,7 +112,7 @@ namespace Quickball.Tests
         [Fact]
         public void PauseStatsOptionsAndQuitGoBackToTheMenus()
         {
-            Run(d => PauseAndQuit(d));
+            GameDriver.Play(d => PauseAndQuit(d));
         }
 
         static IEnumerable<Wait> PauseAndQuit(GameDriver d)
@@ -205,7 +185,7 @@ namespace Quickball.Tests
         [Fact]
         public void LosingFocusOrThePadPausesTheMatch()
         {
-            Run(d => FocusAndPad(d));
+            GameDriver.Play(d => FocusAndPad(d));
         }
 
         static IEnumerable<Wait> FocusAndPad(GameDriver d)
@@ -269,7 +249,7 @@ namespace Quickball.Tests
         [Fact]
         public void GoalsThreesTouchdownsAndTheCreaseScoreByTheRules()
         {
-            Run(d => Scoring(d));
+            GameDriver.Play(d => Scoring(d));
         }
 
         static IEnumerable<Wait> Scoring(GameDriver d)
@@ -328,7 +308,7 @@ namespace Quickball.Tests
         [Fact]
         public void AnInboundPassNobodyCatchesRestartsPlay()
         {
-            Run(d => Inbound(d));
+            GameDriver.Play(d => Inbound(d));
         }
 
         static IEnumerable<Wait> Inbound(GameDriver d)
@@ -359,12 +339,12 @@ namespace Quickball.Tests
         [Fact]
         public void PeriodsEndWithSubstitutionsAndTheGameEndsBackInTheMenus()
         {
-            Run(d => Periods(d));
+            GameDriver.Play(d => Periods(d));
         }
 
         static IEnumerable<Wait> Periods(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             d.Game.Settings.setBoolSetting("Subs", true);
             d.Game.Settings.setIntSetting("AISkill", (int)AgentSkill.GOOD);
@@ -437,7 +417,7 @@ namespace Quickball.Tests
         [Fact]
         public void TheAllStarTeamsUnlockOnlyByTheirRules()
         {
-            Run(d => Unlocks(d));
+            GameDriver.Play(d => Unlocks(d));
         }
 
         static readonly ControlTeam[] HomeHuman = { ControlTeam.HOME_TEAM, ControlTeam.NONE, ControlTeam.NONE, ControlTeam.NONE };
@@ -464,7 +444,7 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> Unlocks(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             // Alpha: win by 20 or more; Beta: hold the opponent under 13.
             Assert.Equal("A", Finish(d, HomeHuman, AgentSkill.GOOD, 1, 13, 33));
@@ -500,7 +480,7 @@ namespace Quickball.Tests
         [Fact]
         public void ThePadPlayerRunsJumpsChecksSwitchesPassesAndShootsAmongAIPlayers()
         {
-            Run(d => PadPlayer(d));
+            GameDriver.Play(d => PadPlayer(d));
         }
 
         static IEnumerable<Wait> PadPlayer(GameDriver d)
@@ -578,7 +558,7 @@ namespace Quickball.Tests
         [Fact]
         public void DustParticlesShowAndAreRetiredAfterTheirDuration()
         {
-            Run(d => Dust(d));
+            GameDriver.Play(d => Dust(d));
         }
 
         static IEnumerable<Wait> Dust(GameDriver d)

@@ -24,18 +24,8 @@ namespace Quickball.Tests
         {
             using (GameDriver d = new GameDriver())
             {
-                d.Run(Script);
+                d.Run(x => x.ToMainMenu());
             }
-        }
-
-        static IEnumerable<Wait> Script(GameDriver d)
-        {
-            yield return Wait.Seconds(1);
-            yield return d.Press(Buttons.A);
-            yield return Wait.Until(() => d.Top is QuickballStartScreen, 10, "the start screen");
-            yield return Wait.Seconds(1);
-            yield return d.Press(Buttons.A);
-            yield return Wait.Until(() => d.Top is MainMenu, 10, "the main menu");
         }
 
         [Fact]
@@ -72,28 +62,28 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> HelpScript(GameDriver d)
         {
-            foreach (Wait w in Script(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             // Up from the first entry wraps to the last (Purchase), down from there back to the
             // first; three more down is Help & Options.
-            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
             yield return d.Press(Buttons.A);
             yield return Wait.Until(() => d.Top is ControllerLayoutScreen, 5, "the controller layout");
             yield return Wait.Seconds(0.5);
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is InstructionsScreen, 5, "How To Play");
             InstructionsScreen help = (InstructionsScreen)d.Top;
             string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "instructions.txt"));
-            Assert.Equal(text.Split('$').Length, Field<List<InstructionsPage>>(help, "_pages").Count);
+            Assert.Equal(text.Split('$').Length, GameDriver.Field<List<InstructionsPage>>(help, "_pages").Count);
             // Left on the first page stays; each turn waits out the 0.3 s slide.
             foreach (Buttons b in new[] { Buttons.DPadLeft, Buttons.DPadRight, Buttons.DPadRight, Buttons.DPadLeft })
             {
                 yield return d.Press(b);
                 yield return Wait.Seconds(0.4);
             }
-            Assert.Equal(1, Field<int>(help, "_currentPage"));
+            Assert.Equal(1, GameDriver.Field<int>(help, "_currentPage"));
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu after How To Play");
         }
@@ -109,20 +99,20 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> DefaultsScript(GameDriver d)
         {
-            foreach (Wait w in Script(d)) yield return w;
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is GameDefaultsScreen, 5, "the game defaults");
             // Difficulty Average -> Good, Period 5 -> 10, Substitutions on, Camera Perspective ->
             // Overhead, In-game stats on.
-            foreach (Wait w in Presses(d, Buttons.A, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.A,
+            foreach (Wait w in d.Presses(Buttons.A, Buttons.DPadDown, Buttons.DPadRight, Buttons.DPadDown, Buttons.A,
                 Buttons.DPadDown, Buttons.A, Buttons.DPadDown, Buttons.A, Buttons.B)) yield return w;
             yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu again");
             // Still on Help & Options: Quick Game is two up.
-            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Game.GameInstance != null, 30, "the quick game");
             GameOptions options = d.Game.GameInstance.Options;
             Assert.Equal(AgentSkill.GOOD, options.AISkill);
@@ -149,21 +139,21 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> AudioAndExitScript(GameDriver d)
         {
-            foreach (Wait w in Script(d)) yield return w;
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is OptionsMenu, 5, "the options menu");
-            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadUp, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is AudioMenu, 5, "the audio menu");
             yield return Wait.Until(() => MusicVolume(d) >= 0, 10, "the music");
             Assert.Equal(0.5f, MusicVolume(d), 3);
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadLeft)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadLeft)) yield return w;
             Assert.Equal(0.4f, MusicVolume(d), 3);
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is OptionsMenu && d.Top.IsActive, 5, "the options menu again");
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu again");
             // Exit Game is two down from Help & Options; B in its confirmation stays, A exits.
-            foreach (Wait w in Presses(d, Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadDown, Buttons.DPadDown, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu after B");
@@ -206,9 +196,9 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> PurchaseScript(GameDriver d)
         {
-            foreach (Wait w in Script(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             // Purchase is the last entry, one up from the first; the local profile is not on Live.
-            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadUp, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is MessageDialog, 5, "the Live sign-in message");
             Assert.True(Guide.IsTrialMode);
             yield return d.Press(Buttons.B);
@@ -235,9 +225,9 @@ namespace Quickball.Tests
         static IEnumerable<Wait> StorageErrorScript(GameDriver d)
         {
             // The start up to the press that leaves the start screen and loads the settings.
-            foreach (Wait w in Script(d).Take(5)) yield return w;
+            foreach (Wait w in d.ToMainMenu().Take(5)) yield return w;
             yield return Wait.Until(() => d.Top is MessageDialog, 5, "the storage error");
-            Assert.StartsWith("An error was encountered while reading", Field<string>(d.Top, "message"));
+            Assert.StartsWith("An error was encountered while reading", GameDriver.Field<string>(d.Top, "message"));
             Assert.Equal(0.5f, d.Game.Settings.getFloatSetting("MusicVolume"), 3);
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu");
@@ -254,9 +244,9 @@ namespace Quickball.Tests
 
         static IEnumerable<Wait> StackScript(GameDriver d)
         {
-            foreach (Wait w in Script(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             GameScreen menu = d.Top;
-            foreach (Wait w in Presses(d, Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
+            foreach (Wait w in d.Presses(Buttons.DPadUp, Buttons.DPadUp, Buttons.A)) yield return w;
             yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
             // The menu stays drawn under the popup but gets no input: Down goes to the popup.
             Assert.Equal(ScreenState.Active, menu.ScreenState);
@@ -331,29 +321,12 @@ namespace Quickball.Tests
             }
         }
 
-        static IEnumerable<Wait> Presses(GameDriver d, params Buttons[] buttons)
-        {
-            foreach (Buttons b in buttons)
-                yield return d.Press(b);
-        }
-
         /// <summary>The volume the playing background music was given, or -1 before it starts.</summary>
         static float MusicVolume(GameDriver d)
         {
-            Cue music = Field<Cue>(d.Game, "_bgMusicCue");
+            Cue music = GameDriver.Field<Cue>(d.Game, "_bgMusicCue");
             return music == null ? -1 : music.GetVariable("Volume");
         }
 
-        static T Field<T>(object target, string name)
-        {
-            Type type = target.GetType();
-            FieldInfo field = null;
-            while (field == null)
-            {
-                field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-                type = type.BaseType;
-            }
-            return (T)field.GetValue(target);
-        }
     }
 }

@@ -33,12 +33,12 @@ namespace Quickball.Tests
         [Fact]
         public void ThePlayoffsRunFromTheSeedsToAChampionAndItsUnlocksAreAnnouncedOnce()
         {
-            Run(BracketScript);
+            GameDriver.Play(BracketScript);
         }
 
         static IEnumerable<Wait> BracketScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             LeagueInstance li = NewSeason(d, "Bracket", AgentSkill.SUPERSTAR);
             li.setLeaguePlayer(0, "Me", TeamNames.BOSTON);
             playSeason(li, TeamNames.BOSTON, true, 240);
@@ -93,7 +93,7 @@ namespace Quickball.Tests
             List<string> messages = new List<string>();
             d.Game.ScreenManager.AddScreen(new LeagueHomeScreen(li));
             foreach (Wait w in closeMessages(d, messages)) yield return w;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             foreach (Wait w in closeMessages(d, messages)) yield return w;
             Assert.IsType<PlayoffsHomeScreen>(d.Top);
             string[] teams = { "MWF", "Pirates", "Legends", "Elite" };
@@ -101,9 +101,9 @@ namespace Quickball.Tests
                 Assert.Contains("unlocked the " + teams[i] + " Team", messages[i]);
             foreach (string setting in new[] { "UnlockMWF", "UnlockPirate", "UnlockElite", "UnlockLegends" })
                 Assert.True(d.Game.Settings.getBoolSetting(setting), setting);
-            yield return Press(d, Buttons.B);
+            yield return d.Press(Buttons.B);
             yield return Active<LeagueHomeScreen>(d);
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Wait.Frames(30);
             Assert.IsType<PlayoffsHomeScreen>(d.Top);
         }
@@ -114,8 +114,8 @@ namespace Quickball.Tests
             for (int i = 0; i < 2; i++)
             {
                 yield return Active<MessageDialog>(d);
-                messages.Add(Field<string>(d.Top, "message"));
-                yield return Press(d, Buttons.A);
+                messages.Add(GameDriver.Field<string>(d.Top, "message"));
+                yield return d.Press(Buttons.A);
             }
             yield return Wait.Until(() => !(d.Top is MessageDialog) && d.Top.ScreenState == ScreenState.Active, 5, "the screen under the messages");
         }
@@ -123,12 +123,12 @@ namespace Quickball.Tests
         [Fact]
         public void ASeasonSimulatedToItsEndOpensThePlayoffsWhoseGamesArePlayedToAChampion()
         {
-            Run(PlayoffScreenScript);
+            GameDriver.Play(PlayoffScreenScript);
         }
 
         static IEnumerable<Wait> PlayoffScreenScript(GameDriver d)
         {
-            foreach (Wait w in ToMainMenu(d)) yield return w;
+            foreach (Wait w in d.ToMainMenu()) yield return w;
             LeagueInstance li = NewSeason(d, "Finale", AgentSkill.POOR);
             // The human's team loses every game, so every playoff game is simulated; the last game of the season is left to play.
             LeagueGame last = li.League.Schedule.getGame(li.getActualWeek(19), 11);
@@ -137,18 +137,18 @@ namespace Quickball.Tests
             playSeason(li, human, false, 239);
 
             foreach (Wait w in ToLoadSeason(d)) yield return w;
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Active<LeagueHomeScreen>(d);
             LeagueHomeScreen home = (LeagueHomeScreen)d.Top;
             // No game is on deck behind the season's last one, nor in the playoffs.
-            Assert.Equal(string.Empty, Field<string>(home, "_onDeckGame"));
-            yield return Press(d, Buttons.A);
+            Assert.Equal(string.Empty, GameDriver.Field<string>(home, "_onDeckGame"));
+            yield return d.Press(Buttons.A);
             foreach (Wait w in PlaySimulatedGame(d)) yield return w;
-            LeagueInstance loaded = Field<LeagueInstance>(home, "_leagueInstance");
+            LeagueInstance loaded = GameDriver.Field<LeagueInstance>(home, "_leagueInstance");
             Assert.NotNull(loaded.Playoffs);
-            Assert.Equal(string.Empty, Field<string>(home, "_onDeckGame"));
+            Assert.Equal(string.Empty, GameDriver.Field<string>(home, "_onDeckGame"));
 
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Active<PlayoffsHomeScreen>(d);
             // Playoff games add nothing to the players' season stats.
             Func<int> seasonHits = () => Enumerable.Range(0, 24).Sum(t => loaded.League.Teams[t].Players.Sum(p => p.SeasonStats.Hits));
@@ -156,7 +156,7 @@ namespace Quickball.Tests
             for (int i = 0; i < PlayoffInstance.NUM_PLAYOFF_GAMES; i++)
             {
                 Assert.Equal(i, loaded.Playoffs.GameIndex);
-                yield return Press(d, Buttons.A);
+                yield return d.Press(Buttons.A);
                 foreach (Wait w in PlaySimulatedGame(d)) yield return w;
                 Assert.IsType<PlayoffsHomeScreen>(d.Top);
                 GameResult result = loaded.Playoffs.getMatchup(i).Result;
@@ -168,7 +168,7 @@ namespace Quickball.Tests
             Assert.Equal(finals.Result.VisitingScore > finals.Result.HomeScore ? finals.VisitingTeam : finals.HomeTeam, champ);
 
             // Nothing is left to play, and the champion is saved.
-            yield return Press(d, Buttons.A);
+            yield return d.Press(Buttons.A);
             yield return Wait.Frames(30);
             Assert.IsType<PlayoffsHomeScreen>(d.Top);
             Assert.Equal(champ, loaded.Playoffs.Champ);

@@ -18,7 +18,7 @@ namespace Quickball.Tests
     {
         static IEnumerable<Wait> StartTutorial(GameDriver d, int entry)
         {
-            foreach (Wait w in MatchTests.ToMainMenu(d))
+            foreach (Wait w in d.ToMainMenu())
                 yield return w;
             for (int i = 0; i < 3; i++)
                 yield return d.Press(Buttons.DPadDown);

@@ -17,7 +17,6 @@ namespace Quickball.Tests
         [DllImport(SDL)] static extern IntPtr SDL_JoystickOpen(int index);
         [DllImport(SDL)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(SDL)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
-        [DllImport(SDL)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
 
         // SDL's game controller button order.
         static readonly Buttons[] ButtonOrder = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back,
@@ -25,20 +24,13 @@ namespace Quickball.Tests
             Buttons.RightShoulder, Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
 
         readonly IntPtr _joystick;
-        readonly int _index;
 
         public VirtualPad()
         {
-            _index = SDL_JoystickAttachVirtual(SDL_JOYSTICK_TYPE_GAMECONTROLLER, 6, ButtonOrder.Length, 0);
-            _joystick = SDL_JoystickOpen(_index);
+            int index = SDL_JoystickAttachVirtual(SDL_JOYSTICK_TYPE_GAMECONTROLLER, 6, ButtonOrder.Length, 0);
+            _joystick = SDL_JoystickOpen(index);
             if (_joystick == IntPtr.Zero)
                 throw new InvalidOperationException("The virtual pad could not be attached.");
-        }
-
-        /// <summary>Unplugs the pad; detach the last one attached first.</summary>
-        public void Detach()
-        {
-            SDL_JoystickDetachVirtual(_index);
         }
 
         public void Set(Buttons button, bool down)
