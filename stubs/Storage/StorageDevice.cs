@@ -1,6 +1,7 @@
 // Stand-in for XNA's StorageDevice (Microsoft.Xna.Framework.Storage), which MonoGame does not have.
 // There is no device selector: the one device is the user's SavedGames folder (the place XNA uses on
-// Windows), and a container is a real folder in it, under the game's name.
+// Windows), and a container is a real folder in it, under the game's name. The device is
+// disconnected when that folder can't be made.
 using System;
 using System.IO;
 using System.Reflection;
@@ -17,7 +18,22 @@ namespace Microsoft.Xna.Framework.Storage
             _root = root;
         }
 
-        public bool IsConnected { get { return true; } }
+        /// <summary>Connected while its folder is there or can be made.</summary>
+        public bool IsConnected
+        {
+            get
+            {
+                try
+                {
+                    Directory.CreateDirectory(_root);
+                    return true;
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            }
+        }
 
         public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
         {

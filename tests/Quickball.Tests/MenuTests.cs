@@ -210,24 +210,30 @@ namespace Quickball.Tests
             yield return Wait.Until(() => d.Top is ConfirmationDialog, 5, "the exit confirmation");
         }
 
-        [Fact]
-        public void AnUnreadableSettingsFileShowsTheStorageErrorAndKeepsTheDefaults()
+        [Theory]
+        // A folder where the settings file should be cannot be read as one.
+        [InlineData("QuickballSettingsFile/Settings/settings.qb", "An error was encountered while reading")]
+        // A file where the saved games folder should be leaves the device disconnected.
+        [InlineData("", "Storage Device not selected or has become disconnected")]
+        public void StorageErrorsShowTheirDialogsAndKeepTheDefaults(string folder, string message)
         {
             using (GameDriver d = new GameDriver())
             {
-                // A folder where the settings file should be cannot be read as one.
-                string game = Assembly.GetEntryAssembly().GetName().Name;
-                Directory.CreateDirectory(Path.Combine(d.Home, "SavedGames", game, "QuickballSettingsFile", "Settings", "settings.qb"));
-                d.Run(StorageErrorScript);
+                string games = Path.Combine(d.Home, "SavedGames");
+                if (folder.Length > 0)
+                    Directory.CreateDirectory(Path.Combine(games, Assembly.GetEntryAssembly().GetName().Name, folder));
+                else
+                    File.WriteAllText(games, "");
+                d.Run(x => StorageErrorScript(x, message));
             }
         }
 
-        static IEnumerable<Wait> StorageErrorScript(GameDriver d)
+        static IEnumerable<Wait> StorageErrorScript(GameDriver d, string message)
         {
             // The start up to the press that leaves the start screen and loads the settings.
             foreach (Wait w in d.ToMainMenu().Take(5)) yield return w;
             yield return Wait.Until(() => d.Top is MessageDialog, 5, "the storage error");
-            Assert.StartsWith("An error was encountered while reading", GameDriver.Field<string>(d.Top, "message"));
+            Assert.StartsWith(message, GameDriver.Field<string>(d.Top, "message"));
             Assert.Equal(0.5f, d.Game.Settings.getFloatSetting("MusicVolume"), 3);
             yield return d.Press(Buttons.B);
             yield return Wait.Until(() => d.Top is MainMenu && d.Top.IsActive, 5, "the main menu");
