@@ -163,6 +163,12 @@ namespace PlatformUtil
             {
                 throw new InvalidOperationException("Call updateState() before reading any inputs!");
             }
+
+            if( Guide.IsVisible)
+            {
+                return false;
+            }
+
             // A new press is down now and up in the previous snapshot. After the first updateState
             // the previous snapshot is the default, all-released state, so buttons already held
             // count as new.

@@ -38,10 +38,15 @@ namespace Quickball.Tests
         /// </summary>
         internal static Wait Type(GameDriver d, string text)
         {
+            Type(d.Game.Window, text);
+            return Wait.Frames(2);
+        }
+
+        internal static void Type(GameWindow window, string text)
+        {
             MethodInfo raise = typeof(GameWindow).GetMethod("OnTextInput", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (char c in text + "\r")
-                raise.Invoke(d.Game.Window, new object[] { new TextInputEventArgs(c, c == '\r' ? Keys.Enter : Keys.None) });
-            return Wait.Frames(2);
+                raise.Invoke(window, new object[] { new TextInputEventArgs(c, c == '\r' ? Keys.Enter : Keys.None) });
         }
 
         /// <summary>A one-player season as the new season menu makes it, its stats reset as the league home does.</summary>
@@ -116,13 +121,15 @@ namespace Quickball.Tests
             yield return Top<CreateNewSeasonMenu>(d);
 
             // A name over 24 characters, then one with other characters, each gives its message and
-            // is refused; a name of 24 is taken.
+            // is refused; a name of 24 is taken. Pad presses while the name is open change nothing.
             string[] names = { "ABCDEFGHIJKLMNOPQRSTUVWXY", "Bad-Name", "Season Twenty Four Chars" };
             string[] messages = { "24 characters", "letters, numbers and spaces" };
             for (int i = 0; i < names.Length; i++)
             {
                 yield return d.Press(Buttons.A);
                 yield return Wait.Until(() => Guide.IsVisible, 5, "the keyboard");
+                foreach (Wait w in d.Presses(Buttons.A, Buttons.B, Buttons.Start)) yield return w;
+                Assert.IsType<CreateNewSeasonMenu>(d.Top);
                 yield return Type(d, names[i]);
                 if (i == messages.Length)
                     break;
@@ -145,6 +152,8 @@ namespace Quickball.Tests
             yield return Type(d, "Ninechars");
             yield return d.Press(Buttons.A);
             Assert.True(Guide.IsVisible, "the team was not given back for another pick");
+            foreach (Wait w in d.Presses(Buttons.A, Buttons.B, Buttons.Start)) yield return w;
+            Assert.IsType<TeamSelectScreen>(d.Top);
             yield return Type(d, "Alice");
             yield return d.Press(Buttons.Start);
             yield return Top<LeagueHomeScreen>(d);
