@@ -1,9 +1,11 @@
 // Stand-in for XNA's Guide (Microsoft.Xna.Framework.GamerServices), which MonoGame does not have.
 // The console's system UI is not rebuilt: the game answers as a trial (unpaid) unless a test sets
-// SimulateTrialMode to false, sign-in and marketplace do nothing, a message box answers with its
-// focus button, and text typed into the game window stands in for the on-screen keyboard.
+// SimulateTrialMode to false, sign-in and marketplace do nothing, and text typed into the game window
+// stands in for the on-screen keyboard and answers the message box (shown in the window title).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Stubs;
@@ -24,29 +26,43 @@ namespace Microsoft.Xna.Framework.GamerServices
         static string _windowTitle;
         static string _prompt;
         static string _text;
-        static AsyncCallback _keyboardCallback;
-        static object _keyboardState;
+        static bool _open;
+        static AsyncCallback _callback;
+        static object _state;
+        /// <summary>The open message box's button count; 0 while the keyboard input is open.</summary>
+        static int _boxButtons;
+        static int _boxFocus;
 
         public static bool IsTrialMode { get { return SimulateTrialMode; } }
 
-        /// <summary>True while the keyboard input stands open.</summary>
-        public static bool IsVisible { get { return _keyboardCallback != null; } }
+        /// <summary>True while the keyboard input or a message box stands open.</summary>
+        public static bool IsVisible { get { return _open; } }
 
-        internal static void attachWindow(GameWindow window)
+        /// <summary>
+        /// Listens to the window of the game that runs now (MonoGame's internal Game.Instance, the
+        /// newest game): XNA's guide belongs to no window, and the crash screen runs with the
+        /// component of the game that failed.
+        /// </summary>
+        static void attachWindow()
         {
+            Game game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            if (game == null || game.Window == _window)
+                return;
             if (_window != null)
                 _window.TextInput -= onTextInput;
-            _window = window;
+            _window = game.Window;
             _window.TextInput += onTextInput;
         }
 
+        /// <summary>Opens the box: a button's number typed picks it (1 is the first), Enter the focus button, Escape none.</summary>
         public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text,
             IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
-            IAsyncResult result = new StubAsyncResult(state, (int?)focusButton);
-            if (callback != null)
-                callback(result);
-            return result;
+            open(callback, state);
+            _boxButtons = buttons.Count();
+            _boxFocus = focusButton;
+            _window.Title = title + ": " + text + " " + string.Join(" ", buttons.Select((b, i) => "[" + (i + 1) + "] " + b));
+            return new StubAsyncResult(state, null);
         }
 
         public static int? EndShowMessageBox(IAsyncResult result)
@@ -57,17 +73,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state)
         {
-            if (IsVisible)
-                throw new InvalidOperationException("The keyboard input is already open.");
+            open(callback, state);
+            _boxButtons = 0;
             _prompt = title;
             _text = defaultText ?? string.Empty;
-            _keyboardCallback = callback;
-            _keyboardState = state;
-            if (_window != null)
-            {
-                _windowTitle = _window.Title;
-                showText();
-            }
+            showText();
             return new StubAsyncResult(state, null);
         }
 
@@ -84,6 +94,17 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
         }
 
+        static void open(AsyncCallback callback, object state)
+        {
+            if (_open)
+                throw new InvalidOperationException("The guide is already open.");
+            attachWindow();
+            _open = true;
+            _callback = callback;
+            _state = state;
+            _windowTitle = _window.Title;
+        }
+
         static void showText()
         {
             _window.Title = _prompt + ": " + _text;
@@ -91,12 +112,22 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         static void onTextInput(object sender, TextInputEventArgs e)
         {
-            if (!IsVisible)
+            if (!_open)
                 return;
-            if (e.Key == Keys.Enter)
-                closeKeyboard(_text);
+            if (_boxButtons > 0)
+            {
+                int button = e.Character - '1';
+                if (e.Key == Keys.Enter)
+                    close((int?)_boxFocus);
+                else if (e.Key == Keys.Escape)
+                    close(null);
+                else if (button >= 0 && button < _boxButtons)
+                    close((int?)button);
+            }
+            else if (e.Key == Keys.Enter)
+                close(_text);
             else if (e.Key == Keys.Escape)
-                closeKeyboard(null);
+                close(null);
             else if (e.Key == Keys.Back)
             {
                 if (_text.Length > 0)
@@ -110,12 +141,13 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
         }
 
-        static void closeKeyboard(string answer)
+        static void close(object answer)
         {
-            AsyncCallback callback = _keyboardCallback;
-            IAsyncResult result = new StubAsyncResult(_keyboardState, answer);
-            _keyboardCallback = null;
-            _keyboardState = null;
+            AsyncCallback callback = _callback;
+            IAsyncResult result = new StubAsyncResult(_state, answer);
+            _open = false;
+            _callback = null;
+            _state = null;
             _window.Title = _windowTitle;
             if (callback != null)
                 callback(result);

@@ -294,34 +294,59 @@ namespace Quickball.Tests
 
         /// <summary>Never disposed, and kept from the finalizer: once a game is disposed, MonoGame crashes
         /// starting the next game in this process.</summary>
-        static ExceptionGame s_crashScreen;
+        static readonly List<ExceptionGame> s_crashScreens = new List<ExceptionGame>();
 
         [Fact]
-        public void TheCrashScreenAnswersItsMessageBoxAndExitsByItself()
+        public void TheCrashScreenShowsItsDetailsWhenAskedAndOtherwiseEndsByItself()
         {
-            bool timedOut = false;
-            s_crashScreen = new ExceptionGame(new InvalidOperationException("A test crash"));
-            s_crashScreen.Components.Add(new Timeout(s_crashScreen, 10, () => timedOut = true));
-            s_crashScreen.Run();
-            Assert.False(timedOut, "The crash screen did not exit by itself.");
+            // 2 picks View Error Details: the details are drawn, and the screen stays.
+            CrashScript details = RunCrashScreen("2");
+            Assert.Contains("Unexpected Error", details.Title);
+            Assert.Contains("[1] Exit to Dashboard [2] View Error Details", details.Title);
+            Assert.True(details.TimedOut, "The crash screen ended after its details were asked for.");
+            Assert.True(GameDriver.Field<bool>(details.Game, "displayException"), "The details are not shown.");
+            Assert.False(Guide.IsVisible);
+
+            // Enter alone picks the focus button, Exit to Dashboard.
+            CrashScript exit = RunCrashScreen(string.Empty);
+            Assert.False(exit.TimedOut, "The crash screen did not end by itself.");
         }
 
-        sealed class Timeout : GameComponent
+        static CrashScript RunCrashScreen(string answer)
         {
-            readonly DateTime _end;
-            readonly Action _onTimeout;
+            ExceptionGame game = new ExceptionGame(new InvalidOperationException("A test crash"));
+            s_crashScreens.Add(game);
+            CrashScript script = new CrashScript(game, answer);
+            game.Components.Add(script);
+            game.Run();
+            return script;
+        }
 
-            public Timeout(Game game, double seconds, Action onTimeout) : base(game)
+        /// <summary>Once the crash screen's message box is open, reads the window title and types the
+        /// answer and Enter into the window; ends the game after five seconds.</summary>
+        sealed class CrashScript : GameComponent
+        {
+            readonly DateTime _end = DateTime.UtcNow.AddSeconds(5);
+            readonly string _answer;
+
+            public string Title { get; private set; }
+            public bool TimedOut { get; private set; }
+
+            public CrashScript(Game game, string answer) : base(game)
             {
-                _end = DateTime.UtcNow.AddSeconds(seconds);
-                _onTimeout = onTimeout;
+                _answer = answer;
             }
 
             public override void Update(GameTime gameTime)
             {
+                if (Title == null && Guide.IsVisible)
+                {
+                    Title = Game.Window.Title;
+                    LeagueTests.Type(Game.Window, _answer);
+                }
                 if (DateTime.UtcNow > _end)
                 {
-                    _onTimeout();
+                    TimedOut = true;
                     Game.Exit();
                 }
             }
