@@ -5,32 +5,42 @@ using System.IO;
 namespace ContentGenerator
 {
     /// <summary>
-    /// Blank placeholder textures for every Texture2D the game loads: white, except black_square and
-    /// black_box (opaque black) and clear_square (transparent). Sizes follow how the code lays each
-    /// one out in its 1920x1080 coordinates; where only a destination rectangle is used the texture
-    /// is small.
+    /// Blank placeholder textures for every Texture2D the game loads: white, except gradient,
+    /// slider_button, black_square and black_box (opaque black), clear_square (transparent) and the
+    /// face-button icons (solid squares in the pad's colours, grey for their _grey forms). Sizes
+    /// follow how the code lays each one out in its 1920x1080 coordinates; where only a destination
+    /// rectangle is used the texture is small.
     /// </summary>
     public static class Textures
     {
         // The uniform generator copies a team's uniform texture pixel for pixel into a 512x512 one.
         const int UniformSize = 512;
 
+        // The pad's face buttons in their colours: A green, B red, X blue, Y yellow.
+        static readonly string[] FaceButtons = { "a", "b", "x", "y" };
+        static readonly byte[][] FaceButtonColors = { new byte[] { 0, 170, 0 }, new byte[] { 210, 0, 0 }, new byte[] { 0, 90, 220 }, new byte[] { 240, 200, 0 } };
+        static readonly byte[] Grey = { 128, 128, 128 };
+
         public static void Write(string contentDir, string dataDir)
         {
             // ScreenManager, BackgroundScreen, MessageBoxScreen
             White(contentDir, "blank", 4, 4);
             White(contentDir, "background", 64, 36);
-            White(contentDir, "gradient", 64, 64);
+            Black(contentDir, "gradient", 64, 64);
 
             // PlatformUtil: slider, help arrows, button overlay (BUTTON_SIZE 52; ButtonOverlay
             // loads these as "Content/sprites/..." from the program folder: the same files), pop-ups
             White(contentDir, "sprites/slider_bar", 64, 16);
-            White(contentDir, "sprites/slider_button", 16, 16);
+            Black(contentDir, "sprites/slider_button", 16, 16);
             White(contentDir, "sprites/arrow_left", 48, 48);
             White(contentDir, "sprites/arrow_right", 48, 48);
-            foreach (string button in new[] { "a", "b", "x", "y", "start", "back", "a_grey", "b_grey", "x_grey", "y_grey" })
+            White(contentDir, "sprites/button_start", 52, 52);
+            White(contentDir, "sprites/button_back", 52, 52);
+            for (int i = 0; i < FaceButtons.Length; i++)
             {
-                White(contentDir, "sprites/button_" + button, 52, 52);
+                Solid(contentDir, "sprites/button_" + FaceButtons[i], 52, 52, FaceButtonColors[i]);
+                Solid(contentDir, "sprites/controller_buttons/button_" + FaceButtons[i], 48, 48, FaceButtonColors[i]);
+                Solid(contentDir, "sprites/button_" + FaceButtons[i] + "_grey", 52, 52, Grey);
             }
             foreach (string corner in new[] { "upper_left", "upper_right", "lower_left", "lower_right" })
             {
@@ -57,7 +67,7 @@ namespace ContentGenerator
             White(contentDir, "sprites/bars/message_bar_thin_right", 20, 40);
             White(contentDir, "sprites/bars/message_bar_thin_center", 4, 40);
             White(contentDir, "sprites/attribute_bar", 200, 16);
-            foreach (string button in new[] { "button_a", "button_b", "button_x", "button_y", "button_back", "button_start", "bumper_right", "trigger_right" })
+            foreach (string button in new[] { "button_back", "button_start", "bumper_right", "trigger_right" })
             {
                 White(contentDir, "sprites/controller_buttons/" + button, 48, 48);
             }
@@ -192,6 +202,11 @@ namespace ContentGenerator
         static void Black(string contentDir, string name, int width, int height)
         {
             Xnb.SaveTexture(contentDir, name, width, height, 0, 0, 0, 255);
+        }
+
+        static void Solid(string contentDir, string name, int width, int height, byte[] rgb)
+        {
+            Xnb.SaveTexture(contentDir, name, width, height, rgb[0], rgb[1], rgb[2], 255);
         }
 
         static void Clear(string contentDir, string name, int width, int height)
