@@ -1,5 +1,5 @@
 // Stand-in for the asynchronous results of XNA's Guide and StorageDevice calls (not in MonoGame).
-// The stand-ins answer at once, so every result is already complete when it is handed out.
+// The result a callback is handed holds the answer; the End... calls read it from that one.
 using System;
 using System.Threading;
 
