@@ -81,6 +81,7 @@ namespace PlatformUtil.GUI
                 if ( _text[i] == '\n' )
                 {
                     lastSpace = i;
+                    lastLineBreak = i;
                     _lineBreaks.Add( i );
                 }
                 else if ( lineWidth > _rect.Width )
@@ -110,7 +111,7 @@ namespace PlatformUtil.GUI
         {
             int i = 0;
 
-            int currLineOffset = _rect.Y;
+            int currLineOffset = _rect.Y + offset.Y;
             Rectangle destRect = _rect;
             destRect.X += offset.X; destRect.Y += offset.Y;
 
