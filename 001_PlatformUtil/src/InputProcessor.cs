@@ -326,7 +326,7 @@ namespace PlatformUtil
 
         /// <summary>
         /// Polls GamePad directly, so it works before updateState. It tests held buttons, not new
-        /// presses, so it keeps returning true while A or Start stays down.
+        /// presses, so an A or Start already held counts.
         /// </summary>
         public bool checkInitialization()
         {
@@ -340,6 +340,7 @@ namespace PlatformUtil
                     if( state.IsButtonDown(Buttons.A) || GamePad.GetState(playerIndex).IsButtonDown(Buttons.Start))
                     {
                         _mainPlayer = playerIndex;
+                        _initialized = true;
                         return true;
                     }
                 }
