@@ -271,7 +271,9 @@ namespace PlatformUtil.Menu.Manager {
 		}
 		public override void Draw(GameTime gameTime) {
 			if (_backgroundTexture != null) {
+				_spriteBatch.Begin();
 				_spriteBatch.Draw(_backgroundTexture, Vector2.Zero, Color.White);
+				_spriteBatch.End();
 			}
 			for (int i = 0; i < _screens.Count; i++) {
 				GameScreen screen = _screens[i];
@@ -305,9 +307,11 @@ namespace PlatformUtil.Menu.Manager {
 			}
 			_screens.Remove(screen);
             _screensToUpdate.Remove(screen);
-            // The screen below becomes current and is refreshed. Removing the last screen throws,
-            // because CurrentScreen has no entry left.
-            CurrentScreen.refreshScreen();
+            // The screen below becomes current and is refreshed. When no screen is left, nothing
+            // is refreshed.
+            if (_screens.Count > 0) {
+                CurrentScreen.refreshScreen();
+            }
 		}
 		public GameScreen[] GetScreens() {
 			return _screens.ToArray();
