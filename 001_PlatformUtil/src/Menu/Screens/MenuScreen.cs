@@ -254,6 +254,8 @@ namespace PlatformUtil.Menu.Screens {
         // update currently selected entry in case we jump one
         if( (endOfSelectedEntries == false) && (_selectedEntry == i) && (_menuEntries[i].Enabled == false)) {
           _selectedEntry ++;
+          if( _selectedEntry >= _menuEntries.Count)
+            _selectedEntry = 0;
         }
       }
 
