@@ -35,7 +35,7 @@ namespace PlatformUtil
         public int ArraySize
         {
             get { return _arraySize; }
-            set { _arraySize = value; }
+            set { _arraySize = value; Array.Resize( ref _spriteArray, value ); }
         }
 
         public BaseCamera[] Cameras
@@ -112,7 +112,7 @@ namespace PlatformUtil
                 {
                     pass.Apply();
 
-                    device.DrawUserPrimitives( PrimitiveType.LineList, _spriteArray, 0, _spriteArray.Length );
+                    device.DrawUserPrimitives( PrimitiveType.LineList, _spriteArray, 0, _spriteArray.Length / 2 );
                 }
             }
 
