@@ -76,7 +76,7 @@ namespace PlatformUtil.PopupMessage
             {
                 _spriteBatch.DrawString(_font, _text,
                     _position + SHADOW_OFFSET,
-                    new Color(new Vector4(SHADOW_COLOR, _currentAlpha)));
+                    new Color(new Vector4(SHADOW_COLOR * _currentAlpha, _currentAlpha)));
             }
 
             // we just need to draw it with _currentAlpha as its current alpha and its selected color
