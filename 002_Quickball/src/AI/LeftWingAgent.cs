@@ -194,7 +194,7 @@ namespace Quickball.AI {
             Vector3 guardPos = getGuardingPosition( freeBallOpp, 80f, true );
 
             _target = getSidelineBufferClampedPosition( guardPos, 100.0f );
-            runToTarget( 20.0f );
+            input.Direction = runToTarget( 20.0f );
         }
 
         protected override void doOffense( ref InputState input ) {
