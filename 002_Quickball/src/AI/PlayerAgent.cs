@@ -343,7 +343,7 @@ namespace Quickball.AI
                         }
                         // The Z offset is flipped for the north team, so the outside spot always
                         // moves the same distance toward that team's own end.
-                        shootingSpot.Z -= getAdjustedSignedValue(SHOT_OUTSIDE_Z_OFFSET);
+                        shootingSpot.Z += getAdjustedSignedValue(SHOT_OUTSIDE_Z_OFFSET);
                     }
                     else
                     {
@@ -2050,7 +2050,7 @@ namespace Quickball.AI
                 return BallPlay.THROW_TD;
             }
 
-            return BallPlay.GET_SHOT;
+            return BallPlay.AVOID_DEFENSE;
         }
 
         protected DefendAction getSuggestedAction(Player opponent)
