@@ -141,7 +141,7 @@ namespace Quickball.CameraObjects
             }
             set
             {
-                Vector3 forward = Vector3.Normalize(_position - value);
+                Vector3 forward = Vector3.Normalize(value - _position);
                 Vector3 right = Vector3.Normalize(Vector3.Cross(forward, Vector3.Up));
                 Vector3 up = Vector3.Normalize(Vector3.Cross(right, forward));
 
