@@ -703,7 +703,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 // Summing two draws gives a triangular spread in [0,2], so the lateral kick is
                 // usually near the centre of its range.
                 float rndModifier = (float)(_random.NextDouble() + _random.NextDouble());
-                newVelocity.X += ((float)SAVE_LATERAL_BOUNCE_FORCE * rndModifier - (SAVE_LATERAL_BOUNCE_FORCE / 2f));
+                newVelocity.X += ((float)SAVE_LATERAL_BOUNCE_FORCE * rndModifier - SAVE_LATERAL_BOUNCE_FORCE);
                 newVelocity.Y += ((SAVE_VERTICAL_BOUNCE_FORCE * (float)_random.NextDouble()) - SAVE_LATERAL_BOUNCE_FORCE);
                 // Only the direction is randomised: the speed is restored to the rebound speed
                 // after the bounce is added.
@@ -789,7 +789,7 @@ namespace Quickball.FieldObjects.PlayerObjects
             return 
                 Math.Sign(ballPos.Z) == Math.Sign(_pos.Z) &&
                 Math.Abs(ballPos.Z - _pos.Z) < 12f &&
-                Math.Abs(ballPos.X) - Math.Abs(_pos.X) < SAVE_LATERAL_DISTANCE &&
+                Math.Abs(ballPos.X - _pos.X) < SAVE_LATERAL_DISTANCE &&
                 ballPos.Y < _info.Attributes.Height &&
                 _ball.isSaveable() &&
                 _game.GameInstance.State == GameState.IN_GAME;
