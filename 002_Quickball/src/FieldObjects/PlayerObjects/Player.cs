@@ -2196,7 +2196,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 }
             }
 
-            for (int i = 0; i < NUM_PREV_DIRECTIONS - 1; i++)
+            for (int i = NUM_PREV_DIRECTIONS - 2; i >= 0; i--)
             {
                 if (ret == DirectionChange.NONE)
                 {
