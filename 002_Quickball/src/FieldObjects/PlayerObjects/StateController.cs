@@ -371,7 +371,9 @@ namespace Quickball.FieldObjects.PlayerObjects
 
         public bool isGoalieSaving()
         {
-            return _state == PlayerState.GOALIE_SAVE_HL;
+            return _state == PlayerState.GOALIE_SAVE_5H || _state == PlayerState.GOALIE_SAVE_HM ||
+                _state == PlayerState.GOALIE_SAVE_HL || _state == PlayerState.GOALIE_SAVE_HR ||
+                _state == PlayerState.GOALIE_SAVE_LL || _state == PlayerState.GOALIE_SAVE_LR;
         }
 
         public bool isFalling()
