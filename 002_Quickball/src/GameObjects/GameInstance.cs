@@ -2679,7 +2679,7 @@ namespace Quickball.GameObjects
                         // Angles use Atan2(-dz, dx): 0 points to +X and π/2 points to -Z (north),
                         // matching getDirection.
                         float angle = (float)Math.Atan2(-vector.Z, vector.X);
-                        float diff = MathHelper.WrapAngle(angle - player.Direction);
+                        float diff = Math.Abs(MathHelper.WrapAngle(angle - player.Direction));
                         if (diff < MathHelper.TwoPi / 5f)
                         {
                             if (diff < closestFrontDistance)
@@ -4300,7 +4300,7 @@ namespace Quickball.GameObjects
 
         public bool isBallInEitherZone()
         {
-            return isBallInZone(1) && isBallInZone(0);
+            return isBallInZone(1) || isBallInZone(0);
         }
 
         public void checkBallOutOfBounds()
