@@ -983,7 +983,7 @@ namespace Quickball.GameObjects
             goalie += attr.SaveHighFactor   * 0.17f;
             goalie += attr.SaveLowFactor    * 0.17f;
             goalie += attr.ReactionTimeFactor * 0.19f;
-            goalie += attr.Quickness        * 0.11f;
+            goalie += attr.QuicknessFactor  * 0.11f;
             goalie += attr.JumpFactor       * 0.16f;
             goalie += attr.HandsFactor      * 0.16f;
             goalie += attr.PassAccFactor    * 0.06f;
