@@ -173,8 +173,8 @@ namespace Quickball.GameObjects
             Texture2D numberSpriteSheet = numberData.Texture;
             
 
-            // Each call creates a new texture and two render targets that the caller takes over.
-            // None is cached here.
+            // Each call creates a new texture that the caller takes over, and two render targets
+            // that are released before returning. None is cached here.
             Texture2D uniformTexture = new Texture2D(QuickballGame.getInstance().GraphicsDevice, PLAYER_TEXTURE_WIDTH, PLAYER_TEXTURE_HEIGHT, false, SurfaceFormat.Color);
 
             Texture2D uniformSource;
@@ -392,6 +392,7 @@ namespace Quickball.GameObjects
 
             // Centres the half-scale name on CENTER_X and sets its bottom at NAME_CENTER_Y.
             GraphicsUtil.copyTexture(uniformName, uniformTexture, new Rectangle(0, 0, (int)nameSize.X, (int)nameSize.Y), new Point(CENTER_X - (int)nameSize.X / 4, NAME_CENTER_Y - (int)nameSize.Y));
+            nameTex.Dispose();
 
             int destWidth = 0;
             bool hasTensDigit = false;
@@ -510,6 +511,7 @@ namespace Quickball.GameObjects
             // The number is centred horizontally like the name. Its vertical place comes from the
             // font's YPos and Height, not from NUMBER_CENTER_Y.
             GraphicsUtil.copyTexture(number, uniformTexture, new Rectangle(0, 0, destWidth, (int)(numberData.Height * numberData.Scale)), new Point(CENTER_X - destWidth / 4, numberData.YPos / 2 - numberData.Height / 2 + NUMBER_Y_OFFSET));
+            numberTex.Dispose();
 
             return uniformTexture;
         }
