@@ -356,14 +356,16 @@ namespace Quickball.Tests
             yield return d.Press(Buttons.A);
             yield return Wait.Until(() => gi.State == GameState.IN_GAME, 15, "the surge");
 
-            // Pause, Substitutes, Y for the second string, A to send them on at the next stop.
+            // Pause, Substitutes, Y for the second string, A to send them on at the next stop. A
+            // player picked with X before Y is let go, so X after it picks, and swaps nobody.
             List<PlayerInfo> starters = new List<PlayerInfo>();
             for (int i = 1; i < 5; i++)
                 starters.Add(gi.getPlayer(GameInstance.HOME_TEAM, i).Info);
             yield return d.Press(Buttons.Start);
             yield return d.Press(Buttons.X);
             Assert.True(gi.IsSubsScreenUp);
-            yield return d.Press(Buttons.Y);
+            foreach (Wait w in d.Presses(Buttons.X, Buttons.Y, Buttons.DPadDown, Buttons.X))
+                yield return w;
             yield return d.Press(Buttons.A);
             yield return Wait.Until(() => !gi.IsSubsScreenUp, 3, "the substitutes box to close");
             yield return d.Press(Buttons.Start);

@@ -172,6 +172,7 @@ namespace Quickball.GraphicsObjects
             else if (input.isNewButtonDown(_index, Buttons.Y))
             {
                 _quickballGame.playAmbientSound("TWO_TONES_4", BEEP_VOLUME);
+                _selectedInfo = null;
                 if (_startersInGame)
                 {
                     put2ndStringInLineup();
