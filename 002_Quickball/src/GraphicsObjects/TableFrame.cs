@@ -194,6 +194,7 @@ namespace Quickball.GraphicsObjects {
             // it.
             if (width > _columnWidths[column]) {
                 _columnWidths[column] = width;
+                recalcDimensions();
 			}
 			
 			_columnHeaders[column] = header;
@@ -339,10 +340,10 @@ namespace Quickball.GraphicsObjects {
 			// -1, the value set at construction, means no row is highlighted.
 			if (_selectedRow > -1)
 			{
-                // Adding 1 skips the header band, so the highlight lands in the header slot even
-                // when there are no headers. For example, with a band of 32 pixels, row 0 starts
+                // Adding 1 skips the header band when headers are present. For example, with
+                // headers and a band of 32 pixels, row 0 starts
                 // 32 pixels below the top bar.
-                top += (BAR_SIZE + _rowHeight + (2 * _vertCellPadding)) * (_selectedRow + 1);
+                top += (BAR_SIZE + _rowHeight + (2 * _vertCellPadding)) * (_selectedRow + (_columnHeaders != null ? 1 : 0));
 				Rectangle selectedRect = new Rectangle( left, top, _totalWidth - BAR_SIZE, _rowHeight + ( 2 * _vertCellPadding ) );
                 // Gives a pulse that repeats every 600 ms, capped at 60% opacity and scaled by the
                 // fade alpha.
