@@ -412,13 +412,24 @@ namespace Quickball.Tests
             teams = new[] { a, b };
             TeamSorter.sortTeams(li, ref teams);
             Assert.Equal(new[] { b, a }, teams);
+
+            // Level on points but not on wins, the wins decide before head to head: B beat A, but
+            // A's two overtime wins (3 + 3) are one win more than B's win and tie (4 + 2).
+            li.League.SeasonResults.setGame(10, 0, 0, 1, false);
+            setWin(li, 11, a, 1, true);
+            setWin(li, 11, b, 0);
+            setWin(li, 12, a, 1, true);
+            li.League.updateTeamSeasonStats();
+            teams = new[] { b, a };
+            TeamSorter.sortTeams(li, ref teams);
+            Assert.Equal(new[] { a, b }, teams);
         }
 
-        static void setWin(LeagueInstance li, int week, TeamNames winner, int by)
+        static void setWin(LeagueInstance li, int week, TeamNames winner, int by, bool ot = false)
         {
             int game = Enumerable.Range(0, 12).First(g => li.League.Schedule.getGame(week, g).VisitingTeam == winner || li.League.Schedule.getGame(week, g).HomeTeam == winner);
             bool home = li.League.Schedule.getGame(week, game).HomeTeam == winner;
-            li.League.SeasonResults.setGame(week, game, home ? 0 : by, home ? by : 0, false);
+            li.League.SeasonResults.setGame(week, game, home ? 0 : by, home ? by : 0, ot);
         }
 
         [Fact]

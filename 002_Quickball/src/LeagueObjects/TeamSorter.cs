@@ -156,8 +156,8 @@ namespace Quickball.LeagueObjects
         /// </summary>
         private static void resolveTies(LeagueInstance li, ref TeamNames[] srcTeams)
         {
-            // Runs are grouped by total points alone, so teams level on points but different on
-            // wins are tiebroken again.
+            // Runs are grouped by total points and wins, so only teams level on both are
+            // tiebroken again.
             List<TeamNames> currentTeams = null;
             // -1 stands for no previous team, so the first team never matches.
             int curTeamRuns = -1;
@@ -166,7 +166,8 @@ namespace Quickball.LeagueObjects
             {
                 Team currentT = li.League.Teams[(int)srcTeams[i]];
                 int currentPoints = currentT.SeasonStats.getTotalPoints();
-                if (currentPoints == curTeamRuns)
+                if (currentPoints == curTeamRuns &&
+                    currentT.SeasonStats.Wins == li.League.Teams[(int)srcTeams[i - 1]].SeasonStats.Wins)
                 {
                     if (currentTeams == null)
                     {
