@@ -358,9 +358,9 @@ namespace Quickball.Menus
                 strPeriodTitle += " Period";
 
             // The period header is stored with team -1, so Draw shows it in white instead of a
-            // team colour. The summary array holds NUM_SUMMARY_STRINGS entries, and writing past
-            // that throws.
-            _scoreSummaryEntries[_numEntries++] = new ScoreSummaryEntry(-1, strPeriodTitle);
+            // team colour. The summary array holds NUM_SUMMARY_STRINGS entries, and entries past
+            // that are not stored.
+            addSummaryEntry(-1, strPeriodTitle);
 
             // Regulation periods draw their chance count from SCORING_CHANCES_PER_PERIOD indexed
             // by the league's PeriodLength, so PeriodLength must be 0, 1 or 2. Overtime always
@@ -503,7 +503,7 @@ namespace Quickball.Menus
                             // summary text lines up in columns.
                             if (team.Length == 2) team += " ";
 
-                            _scoreSummaryEntries[_numEntries++] = new ScoreSummaryEntry(t, team + "   " + getScoreSummaryEntry(players[scorer], players[assister], ScoreType.TOUCHDOWN));
+                            addSummaryEntry(t, team + "   " + getScoreSummaryEntry(players[scorer], players[assister], ScoreType.TOUCHDOWN));
                         }
                         else
                         {
@@ -629,7 +629,7 @@ namespace Quickball.Menus
                             string team = _teams[t].Abbreviation;
                             if (team.Length == 2) team += " ";
 
-                            _scoreSummaryEntries[_numEntries++] = new ScoreSummaryEntry(t, team + "   " + getScoreSummaryEntry(players[scorer], ast, scoreType));
+                            addSummaryEntry(t, team + "   " + getScoreSummaryEntry(players[scorer], ast, scoreType));
                         }
 
 
@@ -735,6 +735,15 @@ namespace Quickball.Menus
                 strScoreEntry += " (unassisted)";
 
             return strScoreEntry;
+        }
+
+        /// <summary>
+        /// Stores a summary entry while the summary array has room.
+        /// </summary>
+        private void addSummaryEntry(int team, string text)
+        {
+            if (_numEntries < _scoreSummaryEntries.Length)
+                _scoreSummaryEntries[_numEntries++] = new ScoreSummaryEntry(team, text);
         }
 
         #region Update and Draw
