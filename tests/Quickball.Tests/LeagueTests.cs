@@ -262,6 +262,8 @@ namespace Quickball.Tests
             beta.setLeaguePlayer(0, "Me", TeamNames.DALLAS);
             for (int i = 0; i < 13; i++)
                 beta.addResult(i, 2, false); // each result saves the season
+            // A save that can't be read is left out of the list, and out of the count of its rows.
+            File.WriteAllText(SavePath(d, "Aardvark"), "not a season");
 
             foreach (Wait w in ToLoadSeason(d)) yield return w;
             List<LeagueSaveData> listed = GameDriver.Field<List<LeagueSaveData>>(d.Top, "_leagues");
@@ -291,6 +293,7 @@ namespace Quickball.Tests
             }
             Assert.False(File.Exists(SavePath(d, "Alpha")));
             Assert.True(File.Exists(SavePath(d, "Beta")));
+            Assert.True(File.Exists(SavePath(d, "Aardvark")));
             Assert.Equal(new[] { "Beta" }, GameDriver.Field<List<LeagueSaveData>>(d.Top, "_leagues").Select(s => s.Name));
         }
 

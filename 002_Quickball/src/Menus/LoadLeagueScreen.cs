@@ -36,6 +36,7 @@ namespace Quickball.Menus
         private DialogBox _frame;
         private List<LeagueSaveData> _leagues;
         private string[] _files;
+        private List<string> _leagueFiles = new List<string>();
         private int _fileIndex;
         private int _displayOffset;
     #endregion
@@ -78,6 +79,7 @@ namespace Quickball.Menus
             _displayOffset = 0;
             if (_leagues != null)
                 _leagues.Clear();
+            _leagueFiles.Clear();
 
             using (StorageContainer container = openContainer(device))
             {
@@ -103,6 +105,7 @@ namespace Quickball.Menus
                             // malformed data, is caught. Other exceptions end the loop.
                             LeagueSaveData lsd = (LeagueSaveData)serializer.Deserialize(XmlReader.Create(stream, settings));
                             _leagues.Add(lsd);
+                            _leagueFiles.Add(_files[i]);
                         }
                         catch (InvalidOperationException e)
                         {
@@ -187,9 +190,9 @@ namespace Quickball.Menus
         {
             using (StorageContainer container = openContainer(device))
             {
-                // The file name is taken from _files at the cursor position, which is a position
-                // in _leagues.
-                container.DeleteFile(_files[_fileIndex]);
+                // The file name is taken from _leagueFiles at the cursor position, which matches
+                // the position in _leagues.
+                container.DeleteFile(_leagueFiles[_fileIndex]);
             }
             ScreenManager.playAmbientSound("TWO_TONES_5");
             // Reload so the list and cursor reflect the deletion.
