@@ -203,7 +203,7 @@ namespace Quickball.AI {
             Player opp = gi.getPlayer(1 - _player.Team, 3);
             Vector3 marker = getGuardingPosition(opp, 80f, true);
             _target = getSidelineBufferClampedPosition(marker, 100f);
-            runToTarget(20f);
+            input.Direction = runToTarget(20f);
         }
 
         protected override void doOffense(ref InputState input) {
