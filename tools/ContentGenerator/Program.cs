@@ -8,7 +8,7 @@ namespace ContentGenerator
     /// (Debian's fonts-dejavu-core), placeholder models and the XACT audio files. Same bytes on every
     /// run. Usage, from the repository root:
     ///
-    ///   dotnet run --project tools/ContentGenerator -- 002_Quickball/Content 002_Quickball/Data [fontDir]
+    ///   dotnet run --project tools/ContentGenerator -- Quickball/Content Quickball/Data [fontDir]
     ///
     /// fontDir holds DejaVuSans.ttf and DejaVuSans-Bold.ttf (default: Debian's
     /// /usr/share/fonts/truetype/dejavu). The Data folder gives the team abbreviations (team.txt).
