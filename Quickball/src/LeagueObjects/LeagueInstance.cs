@@ -275,10 +275,10 @@ namespace Quickball.LeagueObjects
         return;
       }
       // Twelve games make up a week; index _game is the game within the current scheduled week.
-      int homeTeam = (int)(_league.Schedule.getGame(Week, _game).VisitingTeam);
-      int visTeam = (int)(_league.Schedule.getGame(Week, _game).HomeTeam);
-      _league.Teams[homeTeam].SeasonStats.addResult(visitingScore, homeScore, ot);
-      _league.Teams[visTeam].SeasonStats.addResult(homeScore, visitingScore, ot);
+      int visitingTeam = (int)(_league.Schedule.getGame(Week, _game).VisitingTeam);
+      int homeTeam = (int)(_league.Schedule.getGame(Week, _game).HomeTeam);
+      _league.Teams[visitingTeam].SeasonStats.addResult(visitingScore, homeScore, ot);
+      _league.Teams[homeTeam].SeasonStats.addResult(homeScore, visitingScore, ot);
 
       _league.SeasonResults.setGame(Week, _game, visitingScore, homeScore, ot);
 
