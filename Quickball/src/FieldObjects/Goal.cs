@@ -36,14 +36,14 @@ namespace Quickball.FieldObjects
             // including at z = 0.
             float direction = position.Z > 0 ? GOAL_DEPTH : (-1 * GOAL_DEPTH);
             // Zero bounciness so the ball stops dead in the net rather than springing back out.
-            var netTop = new Box(new Vector3(0, CROSSBAR_HEIGHT / 2, position.Z + direction), 2 * POST_WIDTH, CROSSBAR_HEIGHT, NET_THICKNESS) { Bounciness = 0.0f};
+            var netBack = new Box(new Vector3(0, CROSSBAR_HEIGHT / 2, position.Z + direction), 2 * POST_WIDTH, CROSSBAR_HEIGHT, NET_THICKNESS) { Bounciness = 0.0f};
             // Side and top pieces sit halfway back, so with depth 24 they span from the goal line
             // to the net wall 24 units behind.
-            var netBack =new Box(new Vector3(0, CROSSBAR_HEIGHT, position.Z + direction / 2), 2 * POST_WIDTH, NET_THICKNESS, GOAL_DEPTH) { Bounciness = 0.0f } ;
+            var netTop =new Box(new Vector3(0, CROSSBAR_HEIGHT, position.Z + direction / 2), 2 * POST_WIDTH, NET_THICKNESS, GOAL_DEPTH) { Bounciness = 0.0f } ;
             var netLeft = new Box(new Vector3(-1 * POST_WIDTH, CROSSBAR_HEIGHT / 2, position.Z + direction / 2), NET_THICKNESS, CROSSBAR_HEIGHT, GOAL_DEPTH) { Bounciness = 0.0f } ;
             var netRight = new Box(new Vector3(POST_WIDTH, CROSSBAR_HEIGHT / 2, position.Z + direction / 2), NET_THICKNESS, CROSSBAR_HEIGHT, GOAL_DEPTH) { Bounciness = 0.0f };
-            _game.addPhysicsObject(netTop);
             _game.addPhysicsObject(netBack);
+            _game.addPhysicsObject(netTop);
             _game.addPhysicsObject(netLeft);
             _game.addPhysicsObject(netRight);
 
