@@ -185,13 +185,12 @@ namespace Quickball.Menus
                 }
             }
 
-            // Despite the name, this is true when at least one team is left to the AI. Difficulty
-            // only matters in that case.
-            bool bBothTeamsControlled = !bVisiting || !bHome;
+            // Difficulty only matters when at least one team is left to the AI.
+            bool bAnyTeamAI = !bVisiting || !bHome;
 
-            _aiEntry.Enabled = bBothTeamsControlled && (_leagueInstance == null);
+            _aiEntry.Enabled = bAnyTeamAI && (_leagueInstance == null);
             // Move off of that entry if we are locked
-            if (!bBothTeamsControlled && _selectedEntry == 0)
+            if (!bAnyTeamAI && _selectedEntry == 0)
                 _selectedEntry = 1;
 
             if (_leagueInstance != null)
