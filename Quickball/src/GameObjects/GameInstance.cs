@@ -4595,7 +4595,7 @@ namespace Quickball.GameObjects
         /// </summary>
         public bool isPlayerBaseUser(Player player)
         {
-            bool isHuman = true;
+            bool noHumanOnTeam = true;
 
             for (int i = 0; i < 4; i++)
             {
@@ -4607,7 +4607,7 @@ namespace Quickball.GameObjects
                         // This team has a human
                         if (controlledPlayer.Team == player.Team)
                         {
-                            isHuman = false;
+                            noHumanOnTeam = false;
                         }
 
                         if (controlledPlayer != player && controlledPlayer.Team == player.Team)
@@ -4625,7 +4625,7 @@ namespace Quickball.GameObjects
                 }
             }
             
-            return isHuman;
+            return noHumanOnTeam;
         }
 
         public Player getClosestPlayer(int team, Vector3 position, bool excludeGoalie)
