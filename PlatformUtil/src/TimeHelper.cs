@@ -90,10 +90,10 @@ namespace PlatformUtil
         /// <returns></returns>
         public static float getIntervalPct(long interval)
         {
-            long millisecondStamper = getElapsedSystemMillis();
+            long nowMillis = getElapsedSystemMillis();
             // interval must be positive. A zero interval throws DivideByZeroException on this long
             // modulo.
-            long pctOfMillis = millisecondStamper % interval;
+            long pctOfMillis = nowMillis % interval;
             float pctOfInterval = (float)pctOfMillis / (float)interval;
 
             // This is a triangle wave. With interval 1000 it gives 1 at 0 ms, 0.5 at 250 ms, 0 at
@@ -110,8 +110,8 @@ namespace PlatformUtil
         /// <returns></returns>
         public static float getIntervalRange(long interval)
         {
-            long millisecondStamper = getElapsedSystemMillis();
-            long pctOfMillis = millisecondStamper % interval;
+            long nowMillis = getElapsedSystemMillis();
+            long pctOfMillis = nowMillis % interval;
             // This maps the position in the interval onto 0..π. The sine then rises 0→1→0, so the
             // result runs -1→1→-1. With interval 1000 it gives 1 at 500 ms.
             double val = pctOfMillis * ((float)Math.PI / interval);
