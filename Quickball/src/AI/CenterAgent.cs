@@ -93,7 +93,7 @@ namespace Quickball.AI
             Vector3 guardingPos = getGuardingPosition(ballCarrier, 80, true);
             // The guarding spot is kept 100 units inside the sidelines so the center does not run
             // out to the boundary.
-            _target = getSidelineBufferClampedPosition(guardingPos, 100);
+            _target = getSidelineBufferClampedPosition(guardingPos, DEFENSE_SIDELINE_BUFFER);
             input.Direction = runToTarget(20);
         }
 
@@ -164,7 +164,7 @@ namespace Quickball.AI
                     {
                         _target = new Vector3(lastBallCarrier.Position.X, 0, lastBallCarrier.Position.Z * .8f);
                     }
-                    _target = getSidelineBufferClampedPosition(_target, 76);
+                    _target = getSidelineBufferClampedPosition(_target, OFFENSE_SIDELINE_BUFFER);
                     input.Direction = runToTarget(20);
                 }
                 return;

@@ -193,7 +193,7 @@ namespace Quickball.AI {
             Player freeBallOpp = gameInstance.getPlayer( 1 - _player.Team, 4 );
             Vector3 guardPos = getGuardingPosition( freeBallOpp, 80f, true );
 
-            _target = getSidelineBufferClampedPosition( guardPos, 100.0f );
+            _target = getSidelineBufferClampedPosition( guardPos, DEFENSE_SIDELINE_BUFFER );
             input.Direction = runToTarget( 20.0f );
         }
 
@@ -220,7 +220,7 @@ namespace Quickball.AI {
                         _target = getAdjustedPosition( new Vector3( 0.0f, 0.0f, 300.0f ) );
                     }
 
-                    _target = getSidelineBufferClampedPosition( _target, 76.0f );
+                    _target = getSidelineBufferClampedPosition( _target, OFFENSE_SIDELINE_BUFFER );
                     input.Direction = runToTarget( 20.0f );
                     return;
                 }

@@ -202,7 +202,7 @@ namespace Quickball.AI {
             GameInstance gi = getGameInstance();
             Player opp = gi.getPlayer(1 - _player.Team, 3);
             Vector3 marker = getGuardingPosition(opp, 80f, true);
-            _target = getSidelineBufferClampedPosition(marker, 100f);
+            _target = getSidelineBufferClampedPosition(marker, DEFENSE_SIDELINE_BUFFER);
             input.Direction = runToTarget(20f);
         }
 
@@ -230,7 +230,7 @@ namespace Quickball.AI {
                     }
 
                     // The clamp keeps the support spot at least 76 units inside the sideline.
-                    _target = this.getSidelineBufferClampedPosition(_target, 76f);
+                    _target = this.getSidelineBufferClampedPosition(_target, OFFENSE_SIDELINE_BUFFER);
                     input.Direction = runToTarget(20f);
                 }
             }

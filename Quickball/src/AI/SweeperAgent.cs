@@ -224,7 +224,7 @@ namespace Quickball.AI
 
                 // The clamp applies to _target even when there is no carrier, in which case the
                 // target from earlier is kept.
-                _target = getSidelineBufferClampedPosition(_target, 76f);
+                _target = getSidelineBufferClampedPosition(_target, OFFENSE_SIDELINE_BUFFER);
             }
             else {
                 //teammate gets behind defense during TD pass.
@@ -268,7 +268,7 @@ namespace Quickball.AI
         {
             // SW_NORMAL_DEF_POS is given as a raw Z of 0.56 here, so the point sits almost at the
             // centre before adjustment.
-            _target = getSidelineBufferClampedPosition(getAdjustedPosition(new Vector3(0, 0, SW_NORMAL_DEF_POS)), 100f);
+            _target = getSidelineBufferClampedPosition(getAdjustedPosition(new Vector3(0, 0, SW_NORMAL_DEF_POS)), DEFENSE_SIDELINE_BUFFER);
         }
 
         protected override void doHasBall(ref InputState input)
