@@ -65,7 +65,7 @@ namespace Quickball.GameObjects
       set 
       { 
         _periodLength = value;
-        _millisInPeriod = _periodLength * 60000;
+        _millisInPeriod = _periodLength * MILLIS_IN_MINUTE;
       }
     }
 

@@ -63,18 +63,18 @@ namespace Quickball.LeagueObjects
             // Matchup arguments are visitor, home, then the index of the game the winner plays
             // next. The fifth seed visits the fourth, and the winner meets the top seed.
             _matchups[AQC_WILDCARD] = new Matchup(_seeds[ALPHA_CONFERENCE, WILD_CARD_3],
-                _seeds[ALPHA_CONFERENCE, WILD_CARD_2], 2);
+                _seeds[ALPHA_CONFERENCE, WILD_CARD_2], AQC_DIV_PLAYOFF_1);
             _matchups[BQC_WILDCARD] = new Matchup(_seeds[BETA_CONFERENCE, WILD_CARD_3],
-                _seeds[BETA_CONFERENCE, WILD_CARD_2], 4);
+                _seeds[BETA_CONFERENCE, WILD_CARD_2], BQC_DIV_PLAYOFF_1);
             // The visitor slot stays open for the wildcard winner, with the top seed at home.
             _matchups[AQC_DIV_PLAYOFF_1] = new Matchup(TeamNames.NO_TEAM,
-                _seeds[ALPHA_CONFERENCE, DIV_CHAMP_1], 6);
+                _seeds[ALPHA_CONFERENCE, DIV_CHAMP_1], AQC_CHAMP_GAME);
             _matchups[BQC_DIV_PLAYOFF_1] = new Matchup(TeamNames.NO_TEAM,
-                _seeds[BETA_CONFERENCE, DIV_CHAMP_1], 7);
+                _seeds[BETA_CONFERENCE, DIV_CHAMP_1], BQC_CHAMP_GAME);
             _matchups[AQC_DIV_PLAYOFF_2] = new Matchup(_seeds[ALPHA_CONFERENCE, WILD_CARD_1],
-                _seeds[ALPHA_CONFERENCE, DIV_CHAMP_2], 6);
+                _seeds[ALPHA_CONFERENCE, DIV_CHAMP_2], AQC_CHAMP_GAME);
             _matchups[BQC_DIV_PLAYOFF_2] = new Matchup(_seeds[BETA_CONFERENCE, WILD_CARD_1],
-                _seeds[BETA_CONFERENCE, DIV_CHAMP_2], 7);
+                _seeds[BETA_CONFERENCE, DIV_CHAMP_2], BQC_CHAMP_GAME);
             // The conference title games and the finals start empty and are filled as results come
             // in.
             _matchups[AQC_CHAMP_GAME] = new Matchup(TeamNames.NO_TEAM, TeamNames.NO_TEAM, FINALS);

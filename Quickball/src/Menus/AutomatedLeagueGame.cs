@@ -393,10 +393,9 @@ namespace Quickball.Menus
 
                         random = (float)r.NextDouble() * 200.0f;
 
-                        // A score is a five-point touchdown when a 0–200 roll lands under 16,
-                        // which is an 8% chance. TOUCHDOWN_CHANCE holds the same 16, but this line
-                        // does not read it.
-                        if (random < 16.0f)
+                        // A score is a five-point touchdown when a 0–200 roll lands under
+                        // TOUCHDOWN_CHANCE (16), which is an 8% chance.
+                        if (random < TOUCHDOWN_CHANCE)
                         {
                             // touchdown pass
                             _periodScore[t, _period - 1] += 5;

@@ -97,7 +97,7 @@ namespace Quickball.Menus
             _leagueInstance.League.updateTeamSeasonStats();
             _nextGameEntry = new MenuEntry("***NEXT GAME***");
             _nextGameEntry.Selected += launchNextGame;
-            _nextGameEntry.Position = new Vector2(700, 914);
+            _nextGameEntry.Position = new Vector2(700, NEXT_GAME_Y);
             _playoffs = false;
             _selectedTableIndex = -1;
 
