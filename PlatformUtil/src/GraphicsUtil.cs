@@ -40,8 +40,7 @@ namespace PlatformUtil
                     // 3*10+2+1 = 33.
                     int cSrc = ((srcRect.Y+y) * src.Width) + srcRect.X+x;
                     int cDest = ((destPoint.Y + y) * dest.Width) + destPoint.X + x;
-                    float target = (float)destData[cDest].A / (float)255;
-                    float alpha = (float)srcData[cSrc].A / (float)255;
+                    float alpha = srcData[cSrc].A / 255f;
                     // Source alpha 0.25 with red over blue gives (0.25,0,0.75). Color(Vector3)
                     // writes the pixel fully opaque.
                     Vector3 result = srcData[cSrc].ToVector3() * alpha + destData[cDest].ToVector3() * (1 - alpha);

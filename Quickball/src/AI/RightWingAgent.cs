@@ -235,7 +235,7 @@ namespace Quickball.AI {
                 }
             }
             else if (_player.RunEndzone) {
-                _target = getAdjustedPosition(new Vector3((float)-42, 0, -440));
+                _target = getAdjustedPosition(new Vector3(-42f, 0, -440));
                 // Mirror to the side the ball is on.
                 if (_player.Ball.Position.X > 0) {
                     _target.X = -_target.X;

@@ -703,7 +703,7 @@ namespace Quickball.FieldObjects.PlayerObjects
                 // Summing two draws gives a triangular spread in [0,2], so the lateral kick is
                 // usually near the centre of its range.
                 float rndModifier = (float)(_random.NextDouble() + _random.NextDouble());
-                newVelocity.X += ((float)SAVE_LATERAL_BOUNCE_FORCE * rndModifier - SAVE_LATERAL_BOUNCE_FORCE);
+                newVelocity.X += (SAVE_LATERAL_BOUNCE_FORCE * rndModifier - SAVE_LATERAL_BOUNCE_FORCE);
                 newVelocity.Y += ((SAVE_VERTICAL_BOUNCE_FORCE * (float)_random.NextDouble()) - SAVE_LATERAL_BOUNCE_FORCE);
                 // Only the direction is randomised: the speed is restored to the rebound speed
                 // after the bounce is added.
