@@ -3618,7 +3618,7 @@ namespace Quickball.GameObjects
             scorer = _ball.LastTouch;            
             _scoringPlayerIndex = getPlayerIndex(_scoringTeam, scorer);
 
-            bool manOn = false;
+            bool ownGoal = false;
 
             // The last touch came from the defending side, so this is an own goal. Credit goes to
             // the scoring team's most recent carrier, which may be null, and no assist is
@@ -3627,7 +3627,7 @@ namespace Quickball.GameObjects
             {
                 // Own Goal
                 scorer = _ball.getMostRecentCarrier(_scoringTeam);
-                manOn = true;
+                ownGoal = true;
             }
 
             if (scorer != null)
@@ -3641,7 +3641,7 @@ namespace Quickball.GameObjects
             }
 
             // Did player assist?
-            if (!manOn)
+            if (!ownGoal)
             {
                 assister = _ball.PreviousTouch;
                 if (assister != null)
