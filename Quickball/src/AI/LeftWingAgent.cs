@@ -317,12 +317,12 @@ namespace Quickball.AI {
                     // When an AI opposing goalie is in shooting retreat and our team is not
                     // defending, the wing holds 24 off centre on its own half.
                     if( oppGoalie.Source == PlayerSource.AI && oppGoalie.Agent.isShootingRetreatTime() && gi.Teams[_player.Team].Strategy != Strategy.DEFEND ) {
-                        int xDirection = -24;
+                        int goalZ = -24;
                         if( gi.isNorthSide( _player.Team ) ) {
-                            xDirection = 24;
+                            goalZ = 24;
                         }
 
-                        _target = new Vector3( 0.0f, 0.0f, xDirection );
+                        _target = new Vector3( 0.0f, 0.0f, goalZ );
                     }
                     else {
 
