@@ -160,13 +160,13 @@ namespace Quickball.LeagueObjects
             // tiebroken again.
             List<TeamNames> currentTeams = null;
             // -1 stands for no previous team, so the first team never matches.
-            int curTeamRuns = -1;
+            int prevTeamPoints = -1;
             int startingIndex = -1;
             for (int i = 0; i < srcTeams.Length; i++)
             {
                 Team currentT = li.League.Teams[(int)srcTeams[i]];
                 int currentPoints = currentT.SeasonStats.getTotalPoints();
-                if (currentPoints == curTeamRuns &&
+                if (currentPoints == prevTeamPoints &&
                     currentT.SeasonStats.Wins == li.League.Teams[(int)srcTeams[i - 1]].SeasonStats.Wins)
                 {
                     if (currentTeams == null)
@@ -184,7 +184,7 @@ namespace Quickball.LeagueObjects
                         doTiebreaker(li, currentTeams, ref srcTeams, startingIndex);
                     }
                     currentTeams = null;
-                    curTeamRuns = currentPoints;
+                    prevTeamPoints = currentPoints;
                 }
             }
             // A tied run at the end of the array is never closed by a change in points, so it is
