@@ -60,8 +60,8 @@ namespace Quickball.LeagueObjects
       _minAiSkill = aiSkill;
       _players = new LeaguePlayer[_numPlayers];
 
-      // Six notification slots, indexed by UnlockableItemID.
-      _notifications = new UnlockableNotification[6];
+      // One notification slot for each of the unlockable teams, indexed by UnlockableTeams.
+      _notifications = new UnlockableNotification[(int)UnlockableTeams.NUM_UNLOCKABLES];
       _teamStrengthOffset = new float[24];
       Random rand = new Random();
       for (int i = 0; i < _teamStrengthOffset.Length; i++)
