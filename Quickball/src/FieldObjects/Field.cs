@@ -80,7 +80,7 @@ namespace Quickball.FieldObjects
 			Vector3 tright = bright;
 			tright.Z -= FIELD_LENGTH*2;
 
-			Vector3 nOrd = Vector3.Up;
+			Vector3 normal = Vector3.Up;
 
 			// UVs run to GRASS_TILES, so the grass texture repeats 16 times along each side of the
 			// quad; this relies on the sampler wrapping rather than clamping.
@@ -89,10 +89,10 @@ namespace Quickball.FieldObjects
 			Vector2 brightTexCoord = new Vector2(GRASS_TILES,0.0f);
 			Vector2 trightTexCoord = new Vector2(GRASS_TILES,GRASS_TILES);
 
-			_vertexArray[0] = new VertexPositionNormalTexture(tleft, nOrd, tleftTexCoord);
-			_vertexArray[1] = new VertexPositionNormalTexture(bleft, nOrd, bleftTexCoord);
-			_vertexArray[2] = new VertexPositionNormalTexture(bright, nOrd, brightTexCoord);
-			_vertexArray[3] = new VertexPositionNormalTexture(tright, nOrd, trightTexCoord);
+			_vertexArray[0] = new VertexPositionNormalTexture(tleft, normal, tleftTexCoord);
+			_vertexArray[1] = new VertexPositionNormalTexture(bleft, normal, bleftTexCoord);
+			_vertexArray[2] = new VertexPositionNormalTexture(bright, normal, brightTexCoord);
+			_vertexArray[3] = new VertexPositionNormalTexture(tright, normal, trightTexCoord);
 			_courtVertexBuffer.SetData(_vertexArray);
 
 			// Two triangles (0,2,1) and (0,3,2) share the 0-2 diagonal; their winding decides

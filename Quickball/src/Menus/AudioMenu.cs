@@ -14,21 +14,21 @@ namespace Quickball.Menus
             // Each slider steps by 0.1, and all three share the same x and width; only their
             // Position differs.
             MenuSettingSlider sfx = new MenuSettingSlider("Sound", settings.getSetting(GameResources.GS_SoundEffectsVolume), 0.1f, false, SLIDER_X, 360);
-            MenuSettingSlider clap = new MenuSettingSlider("Crowd", settings.getSetting(GameResources.GS_CrowdVolume), 0.1f, false, SLIDER_X, 360);
+            MenuSettingSlider crowd = new MenuSettingSlider("Crowd", settings.getSetting(GameResources.GS_CrowdVolume), 0.1f, false, SLIDER_X, 360);
 
             MenuSettingSlider music = new MenuSettingSlider("Music", settings.getSetting(GameResources.GS_MusicVolume), 0.1f, false, SLIDER_X, 360);
             sfx.Position = new Vector2(150, 380);
-            clap.Position = new Vector2(150, 500);
+            crowd.Position = new Vector2(150, 500);
             music.Position = new Vector2(150, 620);
 
             sfx.Comment = "";
-            clap.Comment = "";
+            crowd.Comment = "";
             music.Comment = "";
             sfx.Screen = this;
-            clap.Screen = this;
+            crowd.Screen = this;
             music.Screen = this;
             MenuEntries.Add(sfx);
-            MenuEntries.Add(clap);
+            MenuEntries.Add(crowd);
             MenuEntries.Add(music);
             _titlePosition = QuickballGame.DEFAULT_MENU_TITLE_POS;
             _overlayData = new PlatformUtil.ButtonOverlayData();

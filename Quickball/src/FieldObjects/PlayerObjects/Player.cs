@@ -2813,16 +2813,16 @@ namespace Quickball.FieldObjects.PlayerObjects
         /// <returns>Passing velocity.</returns>
         public Vector3 getLongPassingVelocity(Vector2 direction)
         {
-            Vector3 rot = new Vector3(
+            Vector3 velocity = new Vector3(
                 direction.X,
                 LONG_PASSING_ELEVATION,
                 direction.Y);
-            rot.Normalize();
+            velocity.Normalize();
             // Speed is 30 plus 50 times the charge, so 30 at no charge and 80 at full. The fixed
             // 0.75 Y component gives a climb of about 37 degrees for a unit direction.
-            rot *= BASE_LONG_PASSING_SPEED + _chargeLevel * MAX_LONG_PASS_INCREMENT;
+            velocity *= BASE_LONG_PASSING_SPEED + _chargeLevel * MAX_LONG_PASS_INCREMENT;
 
-            return rot;
+            return velocity;
         }
 
         /// <summary>
