@@ -23,7 +23,7 @@ namespace ContentGenerator
 
         public static void Write(string contentDir, string dataDir)
         {
-            // ScreenManager, BackgroundScreen, MessageBoxScreen
+            // ScreenManager, BackgroundScreen, MessageDialog
             White(contentDir, "blank", 4, 4);
             White(contentDir, "background", 64, 36);
             Black(contentDir, "gradient", 64, 64);
