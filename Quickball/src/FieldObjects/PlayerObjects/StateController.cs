@@ -362,11 +362,7 @@ namespace Quickball.FieldObjects.PlayerObjects
 
         public bool isGoalieState()
         {
-            return _state == PlayerState.GOALIE_READY || _state == PlayerState.GOALIE_SHUFFLE_LEFT ||
-                _state == PlayerState.GOALIE_SHUFFLE_RIGHT ||
-                _state == PlayerState.GOALIE_SAVE_5H || _state == PlayerState.GOALIE_SAVE_HM ||
-                _state == PlayerState.GOALIE_SAVE_HL || _state == PlayerState.GOALIE_SAVE_HR ||
-                _state == PlayerState.GOALIE_SAVE_LL || _state == PlayerState.GOALIE_SAVE_LR;
+            return isGoalieReady() || isGoalieSaving();
         }
 
         public bool isGoalieSaving()
