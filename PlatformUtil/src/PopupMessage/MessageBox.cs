@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace PlatformUtil.PopupMessage
 {
     /// <summary>
-    /// Box centred on the manager's viewport, built from four corner textures, four edge bars and a
+    /// Box centred on the design screen, built from four corner textures, four edge bars and a
     /// centre fill, all tinted with _bgColor.
     /// </summary>
     public class MessageBox : TimedMessage
@@ -29,13 +29,14 @@ namespace PlatformUtil.PopupMessage
         }
 
         /// <summary>
-        /// With a 1280×720 viewport and size 550×260, the box sits at (365,230).
+        /// Placed on the 1920×1080 design screen that the sprite matrix scales: size 550×260 sits
+        /// at (685,410).
         /// </summary>
         private void setupDimensions( Vector2 size )
         {
             // Set up the dimensions
-            _dimensions.X = (int)( ( _manager.Viewport.Width / 2 ) - ( size.X / 2f ) );
-            _dimensions.Y = (int)( ( _manager.Viewport.Height / 2 ) - ( size.Y / 2f ) );
+            _dimensions.X = (int)( ( SystemConstants.BASE_SCREEN_SIZE.X / 2 ) - ( size.X / 2f ) );
+            _dimensions.Y = (int)( ( SystemConstants.BASE_SCREEN_SIZE.Y / 2 ) - ( size.Y / 2f ) );
             _dimensions.Width = (int)size.X;
             _dimensions.Height = (int)size.Y;
         }
