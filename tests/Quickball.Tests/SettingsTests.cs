@@ -41,6 +41,8 @@ namespace Quickball.Tests
             saved.setFloatSetting("MusicVolume", 0.25f);
             saved.setBoolSetting("UnlockMWF", true);
             saved.setStringSetting("Name", "Rookie");
+            DateTime played = new DateTime(2010, 3, 14, 15, 9, 26, DateTimeKind.Utc);
+            saved.setDateTimeSetting("LastPlayed", played);
             saved.persistSettings(device());
 
             SettingsLibrary loaded = defaults();
@@ -50,6 +52,7 @@ namespace Quickball.Tests
             Assert.Equal(0.25f, loaded.getFloatSetting("MusicVolume"));
             Assert.True(loaded.getBoolSetting("UnlockMWF"));
             Assert.Equal("Rookie", loaded.getStringSetting("Name"));
+            Assert.Equal(played, loaded.getDateTimeSetting("LastPlayed"));
             // A setting already in the library keeps its own kind; unknown names come in as GAME.
             Assert.Equal(SettingType.USER, loaded.getSetting("MusicVolume").TypeOfSetting);
             Assert.Equal(SettingType.GAME, loaded.getSetting("Name").TypeOfSetting);

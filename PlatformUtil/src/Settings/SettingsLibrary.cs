@@ -315,6 +315,10 @@ namespace PlatformUtil.Settings
                         {
                             this.setStringSetting(settingName, lineData[COL_VALUE]);
                         }
+                        else if (type == DataType.DATE_TIME)
+                        {
+                            this.setDateTimeSetting(settingName, DateTime.Parse(lineData[COL_VALUE], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind));
+                        }
                     }
 
                     reader.Close();
@@ -388,6 +392,10 @@ namespace PlatformUtil.Settings
                     else if (gs.TypeOfData == DataType.STRING)
                     {
                         value = gs.getStringValue();
+                    }
+                    else if (gs.TypeOfData == DataType.DATE_TIME)
+                    {
+                        value = gs.getDateTimeValue().ToString("o", System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     // Each line has the form Name;DataType as integer;Value, the same layout
