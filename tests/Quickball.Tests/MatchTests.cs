@@ -146,6 +146,8 @@ namespace Quickball.Tests
             float volume = d.Game.Settings.getFloatSetting("SoundEffectsVolume");
             yield return d.Press(Buttons.DPadLeft);
             Assert.Equal(volume - 0.1f, d.Game.Settings.getFloatSetting("SoundEffectsVolume"), 3);
+            // The menus' sounds follow the same setting.
+            Assert.Same(d.Game.Settings.getSetting("SoundEffectsVolume"), d.Game.ScreenManager.VolumeSetting);
             // Up from the first row wraps to Quit Game; B on the confirmation goes back.
             yield return d.Press(Buttons.DPadUp);
             yield return d.Press(Buttons.A);
