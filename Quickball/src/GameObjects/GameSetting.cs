@@ -1,15 +1,9 @@
 namespace Quickball.GameObjects {
     /// <summary>
-    /// Ball.Update only detects scoring while the state is IN_GAME.
-    /// </summary>
-    public enum GameState { IN_GAME, STOPPAGE, STARTUP, SCORE }
-
-
-    /// <summary>
     /// Settings are grouped in threes, each a time-limit type with its time and score limits,
     /// followed by single choices.
     /// </summary>
-    public enum GameSetting {
+    public enum GameSettingID {
 
         ////////// Setting Types //////////
         TIME_LIMIT_1,
